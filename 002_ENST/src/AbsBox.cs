@@ -874,7 +874,7 @@ namespace ENST
 
             if (err == NIFParseWrap.ErrorCode.success)
             {
-                deserializeDatas.Add(inId, tmpList);
+                SetNewData(inId, tmpList);
             }
 
             return err;
@@ -1038,6 +1038,42 @@ namespace ENST
             }
 
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// 別のBoxが保持するデータを深くコピーして保持する
+        /// </summary>
+        /// <param name="inSource">コピー元</param>
+        protected void CopyFrom(AbsBox inSource)
+        {
+            foreach (KeyValuePair<DotnetEdsNIFParse.NIFParseWrap.ContainerID, object> pair in inSource.deserializeDatas)
+            {
+                SetNewData(pair.Key, CopyData(pair.Value));
+            }
+        }
+
+        private static object CopyData(object inData)
+        {
+            switch (inData)
+            {
+                case AbsBox box:
+                    AbsBox copy = (AbsBox)box.MemberwiseClone();
+                    copy.deserializeDatas = new Dictionary<DotnetEdsNIFParse.NIFParseWrap.ContainerID, object>();
+                    copy.modifiedDatas = new Dictionary<DotnetEdsNIFParse.NIFParseWrap.ContainerID, object>();
+                    copy.CopyFrom(box);
+                    return copy;
+                case byte[] bytes:
+                    return bytes.Clone();
+                case System.Collections.IList list:
+                    System.Collections.IList listCopy = (System.Collections.IList)Activator.CreateInstance(list.GetType());
+                    foreach (object item in list)
+                    {
+                        listCopy.Add(CopyData(item));
+                    }
+                    return listCopy;
+                default:
+                    return inData;
+            }
         }
 
         /// <summary>

@@ -115,6 +115,14 @@ namespace ENST
         }
 
         /// <summary>
+        /// Leaves nothing selected.
+        /// </summary>
+        public void UnSelect()
+        {
+            selectedIndex = -1;
+        }
+
+        /// <summary>
         /// Cancelling an entry made through SelectNewData removes it, so an unsaved new entry does
         /// not stay in the list.
         /// </summary>

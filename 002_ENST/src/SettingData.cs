@@ -90,6 +90,24 @@ namespace ENST
         }
 
         /// <summary>
+        /// カメラから読み出したデータを受け取るために空のデータに戻す
+        /// </summary>
+        public void Init()
+        {
+            this.data = new NifData();
+            this.location = DataLocation.Camera;
+            this.isValidData = true;
+        }
+
+        /// <summary>
+        /// 新しい識別子を割り当てる
+        /// </summary>
+        public void init_ID()
+        {
+            this.id = Guid.NewGuid();
+        }
+
+        /// <summary>
         /// IStoreDataの実装
         /// </summary>
         public int Version
@@ -249,6 +267,11 @@ namespace ENST
         public byte[] Binary
         {
             get { return this.data.SerializedData; }
+            set
+            {
+                this.data.Deserialize(value);
+                CheckReadOnlyData();
+            }
         }
         public DataLocation Location
         {
