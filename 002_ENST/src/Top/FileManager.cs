@@ -12,6 +12,37 @@ namespace ENST.Top
         }
 
         /// <summary>
+        /// ファイルから通信設定を読み込み、一覧に追加して選択する
+        /// </summary>
+        public static async Task<ENSTError> ReadFromFile()
+        {
+            ENSTError error = new ENSTError(ENSTError.ERROR_CODE.ENST_ERROR_OK);
+            ENST.FileManager.FMReturn picked = await fm.FilepathForRead();
+            if (picked.error.ErrorCode != ENSTError.ERROR_CODE.ENST_ERROR_OK)
+            {
+                return picked.error;
+            }
+
+            // SaveToFileが先頭に付加する24バイトのヘッダを除く
+            byte[] bytes = System.IO.File.ReadAllBytes(picked.selectedPath);
+            SettingData data = new SettingData(bytes.Length > 24 ? bytes[24..] : bytes, picked.selectedPath);
+            IDataStore<SettingData> dataStore = DataManager.Instance.SettingDataStore;
+            if (!data.isValidData)
+            {
+                error.ErrorCode = ENSTError.ERROR_CODE.ENST_ERROR_FILE_INVALID_DATA;
+            }
+            else if (dataStore.IsDataExist(data))
+            {
+                error.ErrorCode = ENSTError.ERROR_CODE.ENST_ERROR_FILE_ALREADY_EXIST_SAME_DATA;
+            }
+            else
+            {
+                dataStore.Select(data);
+            }
+            return error;
+        }
+
+        /// <summary>
         /// 選択している通信設定をファイルに書き込む
         /// </summary>
         public static async Task<ENSTError> WriteToFile()
