@@ -6,7 +6,7 @@ namespace ENST
 
     public partial class App : Application
     {
-        private com.selnevel.eos.EOSError err;
+        private com.canon.eos.EOSError err;
 
         public App()
         {
@@ -27,7 +27,7 @@ namespace ENST
             }
 
             //EDSDK初期化
-            err = com.selnevel.eos.EOSCore.getInstance().initialize();
+            err = com.canon.eos.EOSCore.getInstance().initialize();
             //DPP ERRDC　暗号化モジュールの初期化
             DotnetEdsNIFParse.NIFParseUtil.ErrorDetailToString(DotnetEdsNIFParse.NIFParseWrap.ErrorCode.Success);
             DotnetEdsNIFParse.NIFParseWrap.EdsCfpInitialize();
@@ -57,7 +57,7 @@ namespace ENST
         {
             //Release resource.
             //EDSDK終了
-            com.selnevel.eos.EOSCore.getInstance().terminate();
+            com.canon.eos.EOSCore.getInstance().terminate();
             //DPP ERRDC　暗号化モジュールの終了
             DotnetEdsNIFParse.NIFParseWrap.EdsCfpTerminate();
             // The stores are cancelled before saving, and SaveData then reads whatever is left in
