@@ -1,0 +1,269 @@
+// Stands in for the Mac's own dialogs and the person answering them: the file-open and save
+// panels, MAUI's page alerts, action sheets and prompts, UIAlertView and the app's popups. Each
+// shown dialog is printed and stays open until a test (HostDialogs, HostDialog) or a line on
+// standard input answers it; an answer may also be queued for the next dialog of a kind.
+using CommunityToolkit.Maui.Views;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+
+namespace Stubs
+{
+    public enum HostDialogKind
+    {
+        OpenFile,
+        SaveFile,
+        Prompt,
+        Alert,
+        ActionSheet,
+        Popup,
+        AlertView,
+    }
+
+    public sealed class HostDialog
+    {
+        private readonly Func<IReadOnlyList<string>> buttons;
+        private readonly Func<string, bool> reply;
+
+        /// <param name="reply">Runs an answer on the main thread; true if the answer closes the dialog.</param>
+        internal HostDialog(HostDialogKind kind, string title, string message, Func<IReadOnlyList<string>> buttons, Func<string, bool> reply)
+        {
+            Kind = kind;
+            Title = title;
+            Message = message;
+            this.buttons = buttons;
+            this.reply = reply;
+        }
+
+        public HostDialogKind Kind { get; }
+
+        public string Title { get; }
+
+        public string Message { get; }
+
+        /// <summary>The popup shown, for Kind Popup.</summary>
+        public Popup Popup { get; internal set; }
+
+        /// <summary>Button captions that Press accepts (for a popup, its visible buttons and tappable labels).</summary>
+        public IReadOnlyList<string> Buttons => buttons?.Invoke() ?? Array.Empty<string>();
+
+        /// <summary>Title and message, or for a popup the text of its visible labels.</summary>
+        public IReadOnlyList<string> Texts => Popup != null
+            ? PopupControls(Popup.Content).OfType<Label>().Select(l => l.Text).ToList()
+            : new[] { Title, Message }.Where(t => t != null).ToList();
+
+        public bool IsOpen { get; private set; }
+
+        /// <summary>The path or text typed, or null for cancel (file dialogs and prompts).</summary>
+        public void Answer(string text) => Reply(text);
+
+        /// <summary>Presses the button with this caption.</summary>
+        public void Press(string button)
+        {
+            Host.RunOnMainThread(() =>
+            {
+                if (!Buttons.Contains(button))
+                {
+                    throw new ArgumentException(Kind + " '" + Title + "' has no button '" + button + "'; it has: " + string.Join(", ", Buttons));
+                }
+                Reply(button);
+            });
+        }
+
+        /// <summary>Cancels or dismisses the dialog (a popup closes with no result).</summary>
+        public void Cancel() => Reply(null);
+
+        public override string ToString()
+        {
+            string text = Kind + ": " + string.Join(" / ", Texts);
+            return Buttons.Count > 0 ? text + " [" + string.Join("] [", Buttons) + "]" : text;
+        }
+
+        internal void Open()
+        {
+            IsOpen = true;
+            HostDialogs.Opened(this);
+        }
+
+        internal void Close()
+        {
+            IsOpen = false;
+            HostDialogs.Closed(this);
+        }
+
+        private void Reply(string answer)
+        {
+            Host.RunOnMainThread(() =>
+            {
+                if (!IsOpen)
+                {
+                    throw new InvalidOperationException(this + " is no longer open.");
+                }
+                if (reply(answer))
+                {
+                    Close();
+                }
+            });
+        }
+
+        /// <summary>Visible elements under a popup's content, in tree order.</summary>
+        internal static IEnumerable<Element> PopupControls(Element element)
+        {
+            if (element == null || element is VisualElement { IsVisible: false })
+            {
+                yield break;
+            }
+            yield return element;
+            foreach (Element child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
+            {
+                foreach (Element e in PopupControls(child))
+                {
+                    yield return e;
+                }
+            }
+        }
+    }
+
+    public static class HostDialogs
+    {
+        private static readonly object Gate = new object();
+        private static readonly List<HostDialog> OpenDialogs = new List<HostDialog>();
+        private static readonly Dictionary<HostDialogKind, Queue<string>> Queued = new Dictionary<HostDialogKind, Queue<string>>();
+        private static TaskCompletionSource<HostDialog> nextOpened = new TaskCompletionSource<HostDialog>(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        /// <summary>The dialogs open now, oldest first.</summary>
+        public static IReadOnlyList<HostDialog> Open
+        {
+            get { lock (Gate) return OpenDialogs.ToList(); }
+        }
+
+        /// <summary>The dialog opened last of those still open, or null.</summary>
+        public static HostDialog Current
+        {
+            get { lock (Gate) return OpenDialogs.LastOrDefault(); }
+        }
+
+        /// <summary>Queues the answer (a path, a text or a button caption; null to cancel) for the next dialog of this kind.</summary>
+        public static void Queue(HostDialogKind kind, string answer)
+        {
+            lock (Gate)
+            {
+                if (!Queued.TryGetValue(kind, out Queue<string> answers))
+                {
+                    Queued[kind] = answers = new Queue<string>();
+                }
+                answers.Enqueue(answer);
+            }
+        }
+
+        /// <summary>Current, or else the next dialog to open; fails after the timeout (default 30 s).</summary>
+        public static async Task<HostDialog> WaitAsync(TimeSpan? timeout = null)
+        {
+            Task<HostDialog> next;
+            lock (Gate)
+            {
+                if (OpenDialogs.Count > 0)
+                {
+                    return OpenDialogs[^1];
+                }
+                next = nextOpened.Task;
+            }
+            return await next.WaitAsync(timeout ?? TimeSpan.FromSeconds(30));
+        }
+
+        /// <summary>The file-open panel: the chosen path, or null if cancelled.</summary>
+        public static Task<string> PickOpenPathAsync(string title)
+        {
+            return AskAsync(HostDialogKind.OpenFile, title, null);
+        }
+
+        /// <summary>The save panel, proposing suggestedName: the chosen path, or null if cancelled.</summary>
+        public static Task<string> PickSavePathAsync(string suggestedName)
+        {
+            return AskAsync(HostDialogKind.SaveFile, "Save As", suggestedName);
+        }
+
+        /// <summary>Opens a dialog answered by a text or one of the buttons; null means cancelled.</summary>
+        internal static Task<string> AskAsync(HostDialogKind kind, string title, string message, IReadOnlyList<string> buttons = null)
+        {
+            var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            new HostDialog(kind, title, message, buttons == null ? null : () => buttons, text =>
+            {
+                answer.TrySetResult(text);
+                return true;
+            }).Open();
+            return answer.Task;
+        }
+
+        internal static void Opened(HostDialog dialog)
+        {
+            Console.WriteLine("[dialog] " + dialog);
+            TaskCompletionSource<HostDialog> opened;
+            string answer = null;
+            bool hasAnswer;
+            lock (Gate)
+            {
+                OpenDialogs.Add(dialog);
+                opened = nextOpened;
+                nextOpened = new TaskCompletionSource<HostDialog>(TaskCreationOptions.RunContinuationsAsynchronously);
+                hasAnswer = Queued.TryGetValue(dialog.Kind, out Queue<string> answers) && answers.TryDequeue(out answer);
+            }
+            opened.TrySetResult(dialog);
+            if (hasAnswer)
+            {
+                Host.Post(() => Answer(dialog, answer));
+            }
+        }
+
+        internal static void Closed(HostDialog dialog)
+        {
+            lock (Gate)
+            {
+                OpenDialogs.Remove(dialog);
+            }
+        }
+
+        /// <summary>Forgets the dialogs left open when the host stops.</summary>
+        internal static void CloseAll()
+        {
+            lock (Gate)
+            {
+                OpenDialogs.Clear();
+            }
+        }
+
+        /// <summary>A line typed on standard input answers the current dialog; an empty line cancels it.</summary>
+        internal static void ConsoleLine(string line)
+        {
+            HostDialog dialog = Current;
+            if (dialog == null)
+            {
+                Console.WriteLine("[dialog] none open");
+                return;
+            }
+            try
+            {
+                Answer(dialog, line.Length == 0 ? null : line);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("[dialog] " + e.Message);
+            }
+        }
+
+        private static void Answer(HostDialog dialog, string answer)
+        {
+            if (answer == null)
+            {
+                dialog.Cancel();
+            }
+            else if (dialog.Buttons.Count > 0)
+            {
+                dialog.Press(answer);
+            }
+            else
+            {
+                dialog.Answer(answer);
+            }
+        }
+    }
+}
