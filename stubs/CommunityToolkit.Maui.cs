@@ -6,6 +6,8 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Stubs;
 
+[assembly: XmlnsDefinition("http://schemas.microsoft.com/dotnet/2022/maui/toolkit", "CommunityToolkit.Maui.Views")]
+
 namespace CommunityToolkit.Maui.Views
 {
     [ContentProperty(nameof(Content))]

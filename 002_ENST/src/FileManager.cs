@@ -60,7 +60,7 @@ namespace ENST
         {
             FMReturn ret = new FMReturn();
             string suggested = inPath ?? Path.Combine(GetUserDataPath(), inData.Name + ".nif");
-            ret.selectedPath = await UIKit.UIDocumentPicker.PickSavePathAsync(suggested);
+            ret.selectedPath = await Stubs.HostDialogs.PickSavePathAsync(suggested);
             if (ret.selectedPath == null)
             {
                 ret.error.ErrorCode = ENSTError.ERROR_CODE.ENST_ERROR_FILE_CANCEL;
