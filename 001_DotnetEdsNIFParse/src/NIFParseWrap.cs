@@ -522,7 +522,12 @@ namespace DotnetEdsNIFParse
             NETWORK_COMMUNICATION_MODE_PTP_PC = 0x1,
             NETWORK_COMMUNICATION_MODE_FTP = 0x2,
             NETWORK_COMMUNICATION_MODE_PTP_MOBILE = 0x7,
-            NETWORK_COMMUNICATION_MODE_BROWSERREMOTE = 0x11
+            NETWORK_COMMUNICATION_MODE_BROWSERREMOTE = 0x11,
+            // Used by the app only; the native header has no such value.
+            NETWORK_COMMUNICATION_MODE_USB_STORAGE = 0x12,
+            NETWORK_COMMUNICATION_MODE_CAMERA_AP = 0x13,
+            NETWORK_COMMUNICATION_MODE_SERVER_DOWNLOAD = 0x14,
+            NETWORK_COMMUNICATION_MODE_INFRASTRUCTURE = 0x15
         }
 
         // NETWORK_IP_ADDRESSING_AUTO_IP NEW
@@ -534,6 +539,9 @@ namespace DotnetEdsNIFParse
             NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL = 3,
             NETWORK_IP_ADDRESSING_AUTO_IP = 4,
             NETWORK_IP_ADDRESSING_MANUAL = 5,
+            // Used by the app only; the native header has no such value.
+            NETWORK_IP_ADDRESSING_AUTO_IP_UNMATCH_TCPIP_V6 = 6,
+            NETWORK_IP_ADDRESSING_IPV6_MANUAL = 7,
         }
 
         // NETWORK_DNS_SETTING NEW
@@ -568,6 +576,9 @@ namespace DotnetEdsNIFParse
             NETWORK_AUTHENTICATION_WPA2_EAP = 9,
             NETWORK_AUTHENTICATION_WPA_WPA2_EAP = 10,
             NETWORK_AUTHENTICATION_WPA3_EAP_192BIT = 17,
+            // Used by the app only; the native header has no such value.
+            NETWORK_AUTHENTICATION_WAPI = 18,
+            NETWORK_AUTHENTICATION_GUEST = 19,
             /// <summary>
             /// The last two values sit in a separate high range, so a check like "value &lt;= 17"
             /// does not cover every valid member.
@@ -606,6 +617,8 @@ namespace DotnetEdsNIFParse
             NETWORK_WIRELESS_CONNECTION_INFRASTRUCTURE = 1,
             NETWORK_WIRELESS_CONNECTION_MICRO_AP_AUTO = 2,
             NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL = 3,
+            // Used by the app only; the native header has no such value.
+            NETWORK_WIRELESS_CONNECTION_SHARE = 4,
         }
 
         // NETWORK_FTPS_MODE NEW
@@ -614,7 +627,10 @@ namespace DotnetEdsNIFParse
             NETWORK_FTPS_MODE_INVALID = 0,
             NETWORK_FTPS_MODE_FTP = 1,
             NETWORK_FTPS_MODE_FTPS = 2,
-            NETWORK_FTPS_MODE_SFTP = 3
+            NETWORK_FTPS_MODE_SFTP = 3,
+            // Used by the app only; the native header has no such value.
+            NETWORK_FTPS_MODE_IMPLICIT = 4,
+            NETWORK_FTPS_MODE_ACTIVE = 5
         }
 
         // NETWORK_FTPS_TRUST NEW
@@ -680,7 +696,11 @@ namespace DotnetEdsNIFParse
             NETWORK_AVAILABLE_TRANS_METHOD_ETHER = 1,
             NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS = 2,
             NETWORK_AVAILABLE_TRANS_METHOD_WFT_WIRELESS = 4,
-            NETWORK_AVAILABLE_TRANS_METHOD_EXTERNAL_IF = 8
+            NETWORK_AVAILABLE_TRANS_METHOD_EXTERNAL_IF = 8,
+            // Used by the app only; the native header has no such value.
+            NETWORK_AVAILABLE_TRANS_METHOD_ETHER_WIRELESS_BONDING = 0x10,
+            NETWORK_AVAILABLE_TRANS_METHOD_WIRELESS_AP = 0x20,
+            NETWORK_AVAILABLE_TRANS_METHOD_FTPS_ACT = 0x40
         }
 
         // NETWORK_SHOWIMAGE NEW

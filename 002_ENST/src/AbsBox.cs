@@ -164,7 +164,7 @@ namespace ENST
             //戻り値格納用
             NIFParseWrap.ErrorCode err = BuildParser(out serializeRef);
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 err = NIFParseWrap.Serialize(serializeRef, out outBuffer);
             }
@@ -187,7 +187,7 @@ namespace ENST
             //戻り値格納用
             NIFParseWrap.ErrorCode err = NIFParseWrap.EdsCfpCreateEmptyRef(0, out parseRef);
 
-            if (err == NIFParseWrap.ErrorCode.success && parseRef != IntPtr.Zero)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && parseRef != IntPtr.Zero)
             {
 #if DEBUG
                 System.Console.WriteLine("BuildBoxRef(" + this?.ToString() + ")");
@@ -196,7 +196,7 @@ namespace ENST
                 err = BuildBoxRef(parseRef);
             }
 
-            if (err != NIFParseWrap.ErrorCode.success)
+            if (err != NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 parseRef = IntPtr.Zero;
             }
@@ -227,7 +227,7 @@ namespace ENST
             System.Console.WriteLine(err.ToString() + ":EdsCfpGetContainerDescCount:" + size.ToString());
 #endif
 
-            if (err == NIFParseWrap.ErrorCode.success && size != 0)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && size != 0)
             {
 
                 //内部構造情報を格納する配列
@@ -240,37 +240,37 @@ namespace ENST
                 System.Console.WriteLine(err.ToString() + ":GetContainerDesc:" + descs.Length.ToString());
 #endif
 
-                if (err == NIFParseWrap.ErrorCode.success)
+                if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                 {
 
                     // 内部情報に含まれる各要素
                     foreach (NIFParseWrap.EdsContainerDesc desc in descs)
                     {
-                        // 結果格納用変数の初期化;NIFParseWrap.ErrorCode.Unknownをセット
-                        err = NIFParseWrap.ErrorCode.Unknown;
+                        // 結果格納用変数の初期化;NIFParseWrap.ErrorCode.EDS_ERR_CODE_をセット
+                        err = NIFParseWrap.ErrorCode.EDS_ERR_CODE_;
 
                         //要素に格納されているタイプによってシリアライズ方法を変更
                         if (deserializeDatas.ContainsKey(desc.id))
                         {
                             switch (desc.type)
                             {
-                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.EDS_TYPE_BOOLEAN:
+                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.BoolContainer:
                                     err = NIFParseUtil.SetBoolData(inRef, desc.id, (bool)deserializeDatas[desc.id]);
 #if DEBUG
                                     System.Console.WriteLine(err.ToString() + ":SetBoolData:" + desc.id.ToString() + ":" + (bool)deserializeDatas[desc.id]);
 #endif
                                     break;
-                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.EDS_TYPE_UINT32:
+                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.UInt32Container:
                                     uint count = 0;
 
                                     //NwstBox内部のWset、ActsBox内部のActs個数を取得
-                                    if (desc.id == ContainerID.EDS_SID_NW_STATUS_SEARCH)
+                                    if (desc.id == ContainerID.kEdsDataID_Nset_nwnm)
                                     {
-                                        count = (uint)((List<NwstBox>)deserializeDatas[ContainerID.EDS_SID_NETWORK_STATUS_CURRENT]).Count;
+                                        count = (uint)((List<NwstBox>)deserializeDatas[ContainerID.kEdsContainerID_Root_Data_Nset_Nwst]).Count;
                                     }
-                                    else if (desc.id == ContainerID.EDS_SID_ACTIVE_IP_SETTING_SEARCH)
+                                    else if (desc.id == ContainerID.kEdsDataID_Nset_acnm)
                                     {
-                                        count = (uint)((List<ActsBox>)deserializeDatas[ContainerID.EDS_SID_ACTIVE_IP_SETTING_LIST]).Count;
+                                        count = (uint)((List<ActsBox>)deserializeDatas[ContainerID.kEdsContainerID_Root_Data_Nset_Acts]).Count;
                                     }
                                     else
                                     {
@@ -281,35 +281,35 @@ namespace ENST
                                     System.Console.WriteLine(err.ToString() + ":SetUInt32Data:" + desc.id.ToString() + ":" + count);
 #endif
                                     break;
-                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.EDS_TYPE_UINT64:
+                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.UInt64Container:
                                     err = NIFParseUtil.SetUInt64Data(inRef, desc.id, (ulong)deserializeDatas[desc.id]);
 #if DEBUG
                                     System.Console.WriteLine(err.ToString() + ":SetUInt64Data:" + desc.id.ToString() + ":" + (ulong)deserializeDatas[desc.id]);
 #endif
                                     break;
-                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.EDS_TYPE_BYTE_ARRAY:
+                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.BytesContainer:
                                     err = NIFParseUtil.SetByteData(inRef, desc.id, (byte[])deserializeDatas[desc.id]);
 #if DEBUG
                                     System.Console.WriteLine(err.ToString() + ":SetByteData:" + desc.id.ToString() + ":" + ((byte[])deserializeDatas[desc.id])?.ToString());
 #endif
                                     break;
-                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.EDS_TYPE_STRING:
+                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.StringContainer:
                                     err = NIFParseUtil.SetStringData(inRef, desc.id, (string)deserializeDatas[desc.id]);
 #if DEBUG
                                     System.Console.WriteLine(err.ToString() + ":SetStringData:" + desc.id.ToString());
 #endif
                                     break;
-                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.EDS_TYPE_CONTAINER:
+                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.MainContainer:
                                     NIFParseWrap.ContainerID subId = 0;
                                     bool skipFlag = false;
 
-                                    if (desc.id == ContainerID.EDS_SID_DEVICE_ACTIVE_IP_SETTING)
+                                    if (desc.id == ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Mode)
                                     {
                                         ActsBox box = this as ActsBox;
                                         if (box != null)
                                         {
                                             subId = box.SubContainerId;
-                                            if (box.Mode == NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_BROWSER_REMOTE)
+                                            if (box.Mode == NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_BROWSERREMOTE)
                                             {
                                                 skipFlag = true;
                                             }
@@ -329,14 +329,14 @@ namespace ENST
 #if DEBUG
                                         System.Console.WriteLine("BrowserRemote -> skip create MainContainer");
 #endif
-                                        err = NIFParseWrap.ErrorCode.success;
+                                        err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
                                     }
                                     break;
-                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.EDS_TYPE_CONTAINER_ARRAY:
+                                case DotnetEdsNIFParse.NIFParseWrap.EdsDataType.MainContainer_Array:
                                     //コンテナ配列
                                     switch (desc.id)
                                     {
-                                        case ContainerID.EDS_SID_NETWORK_STATUS_CURRENT:
+                                        case ContainerID.kEdsContainerID_Root_Data_Nset_Nwst:
                                             //NwstBox配列のラッパ用構造体を生成してのコンテナ作成
                                             List<NwstBox> nwsts = (List<NwstBox>)deserializeDatas[desc.id];
                                             foreach (NwstBox box in nwsts)
@@ -345,13 +345,13 @@ namespace ENST
 #if DEBUG
                                                 System.Console.WriteLine(err.ToString() + ":SetMainContainer(" + nwsts.IndexOf(box) + "):" + desc.id.ToString() + ":" + box.GetType()?.ToString());
 #endif
-                                                if (err != NIFParseWrap.ErrorCode.success)
+                                                if (err != NIFParseWrap.ErrorCode.EDS_ERR_OK)
                                                 {
                                                     break;
                                                 }
                                             }
                                             break;
-                                        case ContainerID.EDS_SID_ACTIVE_IP_SETTING_LIST:
+                                        case ContainerID.kEdsContainerID_Root_Data_Nset_Acts:
                                             //ActsBox配列のラッパ用構造体を生成してのコンテナ作成
                                             List<ActsBox> actsList = (List<ActsBox>)deserializeDatas[desc.id];
                                             foreach (ActsBox box in actsList)
@@ -360,7 +360,7 @@ namespace ENST
 #if DEBUG
                                                 System.Console.WriteLine(err.ToString() + ":SetMainContainer(" + actsList.IndexOf(box) + "):" + desc.id.ToString() + ":" + box.GetType()?.ToString());
 #endif
-                                                if (err != NIFParseWrap.ErrorCode.success)
+                                                if (err != NIFParseWrap.ErrorCode.EDS_ERR_OK)
                                                 {
                                                     break;
                                                 }
@@ -373,7 +373,7 @@ namespace ENST
                                     break;
                             }
 
-                            if (err != NIFParseWrap.ErrorCode.success)
+                            if (err != NIFParseWrap.ErrorCode.EDS_ERR_OK)
                             {
                                 break;
                             }
@@ -386,7 +386,7 @@ namespace ENST
                 }
             }
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 _NeedsEncode = false;
             }
@@ -424,14 +424,14 @@ namespace ENST
 #endif
                 }
 
-                if (err == NIFParseWrap.ErrorCode.success)
+                if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                 {
 #if DEBUG
                     System.Console.WriteLine("BuildBoxRef -> " + inBox.ToString());
 #endif
                     err = inBox.BuildBoxRef(poRef);
 
-                    if (err == NIFParseWrap.ErrorCode.success)
+                    if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                     {
                         if (subId != 0)
                         {
@@ -471,14 +471,14 @@ namespace ENST
                 System.Console.WriteLine(err.ToString() + ":EdsCfpCreateContainer:" + inId.ToString());
 #endif
 
-                if (err == NIFParseWrap.ErrorCode.success)
+                if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                 {
 #if DEBUG
                     System.Console.WriteLine("BuildBoxRef -> " + inBox.ToString());
 #endif
                     err = inBox.BuildBoxRef(poRef);
 
-                    if (err == NIFParseWrap.ErrorCode.success)
+                    if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                     {
                         err = NIFParseWrap.EdsCfpSetContainerAtIndex(inRef, inId, inIndex, poRef);
 #if DEBUG
@@ -506,7 +506,7 @@ namespace ENST
             //内部の総要素数を取得する;以下、読み出し時に内部数が0の場合はスルーする
             err = NIFParseWrap.EdsCfpGetContainerDescCount(inRef, out num);
 
-            if (err == NIFParseWrap.ErrorCode.success && num != 0)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && num != 0)
             {
                 //内部構造情報を格納する配列
                 NIFParseWrap.EdsContainerDesc[] descs;
@@ -514,38 +514,38 @@ namespace ENST
                 //シリアライズ対象（メインコンテナ）に含まれる各要素に対し、該当データがあるか走査し、当該データがあれば格納する
                 err = NIFParseWrap.GetContainerDesc(inRef, num, out descs);
 
-                if (err == NIFParseWrap.ErrorCode.success)
+                if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                 {
                     // 内部情報に含まれる各要素
                     foreach (NIFParseWrap.EdsContainerDesc desc in descs)
                     {
-                        // 結果格納用変数の初期化;NIFParseWrap.ErrorCode.Unknownをセット
-                        err = NIFParseWrap.ErrorCode.Unknown;
+                        // 結果格納用変数の初期化;NIFParseWrap.ErrorCode.EDS_ERR_CODE_をセット
+                        err = NIFParseWrap.ErrorCode.EDS_ERR_CODE_;
 
                         //要素に格納されているタイプによってデシリアライズ方法を変更
                         switch (desc.type)
                         {
-                            case NIFParseWrap.EdsDataType.EDS_TYPE_BOOLEAN:
+                            case NIFParseWrap.EdsDataType.BoolContainer:
                                 //比較的単純な型の取得
                                 err = DeserializeBool(inRef, desc.id);
                                 break;
-                            case NIFParseWrap.EdsDataType.EDS_TYPE_UINT32:
+                            case NIFParseWrap.EdsDataType.UInt32Container:
                                 err = DeserializeUInt32(inRef, desc.id);
                                 break;
-                            case NIFParseWrap.EdsDataType.EDS_TYPE_UINT64:
+                            case NIFParseWrap.EdsDataType.UInt64Container:
                                 err = DeserializeUInt64(inRef, desc.id);
                                 break;
-                            case NIFParseWrap.EdsDataType.EDS_TYPE_BYTE_ARRAY:
+                            case NIFParseWrap.EdsDataType.BytesContainer:
                                 err = DeserializeBytes(inRef, desc.id);
                                 break;
-                            case NIFParseWrap.EdsDataType.EDS_TYPE_STRING:
+                            case NIFParseWrap.EdsDataType.StringContainer:
                                 err = DeserializeString(inRef, desc.id);
                                 break;
-                            case NIFParseWrap.EdsDataType.EDS_TYPE_CONTAINER:
+                            case NIFParseWrap.EdsDataType.MainContainer:
                                 //単数のコンテナ型を取得するときはこっちを使用
                                 err = DeserializeContainer(inRef, desc.id);
 
-                                if (err == NIFParseWrap.ErrorCode.success)
+                                if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                                 {
                                     DataManager manager = DataManager.Instance;
 
@@ -556,28 +556,28 @@ namespace ENST
                                     }
                                 }
                                 break;
-                            case NIFParseWrap.EdsDataType.EDS_TYPE_CONTAINER_ARRAY:
+                            case NIFParseWrap.EdsDataType.MainContainer_Array:
                                 //コンテナ配列の取得はこっち
                                 //現状の所、ネットワークステータス：NwstBoxの配列と、
                                 //複数通信設定：ActsBoxだけっぽい
 
                                 switch (desc.id)
                                 {
-                                    case NIFParseWrap.ContainerID.EDS_SID_NETWORK_STATUS_CURRENT:
+                                    case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Nwst:
 
                                         //NwstBox配列は、NwstBoxの台数を個数とする形で取得
-                                        err = DeserializeContainerArray<NwstBox>(inRef, desc.id, GetUInt32Data(ContainerID.EDS_SID_NW_STATUS_SEARCH));
+                                        err = DeserializeContainerArray<NwstBox>(inRef, desc.id, GetUInt32Data(ContainerID.kEdsDataID_Nset_nwnm));
                                         break;
-                                    case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_SETTING_LIST:
+                                    case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts:
 
                                         //ActsBox配列は、ActsBoxの台数を個数とする形で取得
-                                        err = DeserializeContainerArray<ActsBox>(inRef, desc.id, GetUInt32Data(ContainerID.EDS_SID_ACTIVE_IP_SETTING_SEARCH));
+                                        err = DeserializeContainerArray<ActsBox>(inRef, desc.id, GetUInt32Data(ContainerID.kEdsDataID_Nset_acnm));
                                         break;
                                 }
                                 break;
                         }
 
-                        if (err != NIFParseWrap.ErrorCode.success)
+                        if (err != NIFParseWrap.ErrorCode.EDS_ERR_OK)
                         {
                             //異常が起きているなら保持データはクリアする
                             deserializeDatas.Clear();
@@ -605,7 +605,7 @@ namespace ENST
 
             err = NIFParseUtil.GetStringData(inRef, inId, out tmp);
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 SetNewData(inId, tmp);
             }
@@ -628,7 +628,7 @@ namespace ENST
 
             err = NIFParseUtil.GetByteData(inRef, inId, out tmp);
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 SetNewData(inId, tmp);
             }
@@ -651,7 +651,7 @@ namespace ENST
 
             err = NIFParseUtil.GetBoolData(inRef, inId, out tmp);
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 SetNewData(inId, tmp);
             }
@@ -674,7 +674,7 @@ namespace ENST
 
             err = NIFParseUtil.GetUInt64Data(inRef, inId, out tmp);
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 SetNewData(inId, tmp);
             }
@@ -697,7 +697,7 @@ namespace ENST
 
             err = NIFParseUtil.GetUInt32Data(inRef, inId, out tmp);
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 SetNewData(inId, tmp);
             }
@@ -716,79 +716,79 @@ namespace ENST
 
             switch (inId)
             {
-                case NIFParseWrap.ContainerID.EDS_SID_HEADER:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Head:
                     box = new HeadBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_DATA:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data:
                     box = new DataBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_NETWORK_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset:
                     box = new NsetBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_NETWORK_STATUS_CURRENT:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Nwst:
                     box = new NwstBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_WIRED_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Nwst_Wset:
                     box = new WsetBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_WIRELESS_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Nwst_Wset_Wnab:
                     box = new WnabBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_TCPIP_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Nwst_Ipv4:
                     box = new Ipv4Box();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_IPV6_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Nwst_Ipv6:
                     box = new Ipv6Box();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_SETTING_LIST:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts:
                     box = new ActsBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_DEVICE_ACTIVE_IP_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Mode:
                     ActsBox actsBox = this as ActsBox;
                     if (actsBox != null)
                     {
                         switch (actsBox.SubContainerId)
                         {
-                            case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_BONJOUR_SETTING:
-                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_BONJOUR);
+                            case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Ftst:
+                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_FTP);
                                 break;
-                            case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_LPR_SETTING:
-                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_LPR);
+                            case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Pcst:
+                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_PTP_PC);
                                 break;
-                            case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_REACTIVE_SETTING:
-                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_REACTIVE);
+                            case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Spst:
+                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_PTP_MOBILE);
                                 break;
                             default:
-                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_BROWSER_REMOTE);
+                                box = new ActsModeContainer(NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_BROWSERREMOTE);
                                 break;
                         }
                     }
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_FTFS_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Ftst_Ftfs:
                     box = new FtfsBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_FSFS_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Ftst_Fsfs:
                     box = new FsfsBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_SFFS_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Ftst_Sffs:
                     box = new SffsBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_PCHI_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Pcst_Pchi:
                     box = new PchiBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_SMHI_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Spst_Smhi:
                     box = new SmhiBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_SIMG_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Spst_Simg:
                     box = new SimgBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_PRHI_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Prst_Prhi:
                     box = new PrhiBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_PAHI_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Past_Pahi:
                     box = new PahiBox();
                     break;
-                case NIFParseWrap.ContainerID.EDS_SID_ACTIVE_IP_ISIF_SETTING:
+                case NIFParseWrap.ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Isst_Isif:
                     box = new IsifBox();
                     break;
             }
@@ -805,7 +805,7 @@ namespace ENST
         protected NIFParseWrap.ErrorCode DeserializeContainer(nint inRef, NIFParseWrap.ContainerID inId)
         {
             //戻り値格納用
-            NIFParseWrap.ErrorCode err = NIFParseWrap.ErrorCode.success;
+            NIFParseWrap.ErrorCode err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
 
             AbsBox tmpBox = CreateBox(inId);
 
@@ -815,17 +815,17 @@ namespace ENST
 
                 err = NIFParseWrap.EdsCfpGetContainer(inRef, inId, out outRef);
 
-                if (err == NIFParseWrap.ErrorCode.success && outRef != IntPtr.Zero)
+                if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && outRef != IntPtr.Zero)
                 {
                     //コンテナ内部にアクセスしに行く
                     err = tmpBox.Deserialize(outRef);
 
-                    if (err == NIFParseWrap.ErrorCode.success)
+                    if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                     {
                         SetNewData(inId, tmpBox);
                     }
                 }
-                else if (err == NIFParseWrap.ErrorCode.success && inId == ContainerID.EDS_SID_DEVICE_ACTIVE_IP_SETTING && tmpBox.boxType == "BROWSER_REMOTE")
+                else if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && inId == ContainerID.kEdsContainerID_Root_Data_Nset_Acts_Mode && tmpBox.boxType == "BROWSER_REMOTE")
                 {
                     //BrowserRemoteでコンテナが返ってこない場合はスルーするために特殊ケース
                     SetNewData(inId, tmpBox);
@@ -844,7 +844,7 @@ namespace ENST
         protected NIFParseWrap.ErrorCode DeserializeContainerArray<T>(nint inRef, NIFParseWrap.ContainerID inId, UInt32 inNums) where T : AbsBox, new()
         {
             //戻り値格納用
-            NIFParseWrap.ErrorCode err = NIFParseWrap.ErrorCode.success;
+            NIFParseWrap.ErrorCode err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
 
             List<T> tmpList = new List<T>();
 
@@ -855,24 +855,24 @@ namespace ENST
 
                 err = NIFParseWrap.EdsCfpGetContainerAtIndex(inRef, inId, i, out outRef);
 
-                if (err == NIFParseWrap.ErrorCode.success)
+                if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                 {
                     //コンテナ内部にアクセスしに行く
                     err = tmpBox.Deserialize(outRef);
 
-                    if (err == NIFParseWrap.ErrorCode.success)
+                    if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                     {
                         tmpList.Add(tmpBox);
                     }
                 }
 
-                if (err != NIFParseWrap.ErrorCode.success)
+                if (err != NIFParseWrap.ErrorCode.EDS_ERR_OK)
                 {
                     break;
                 }
             }
 
-            if (err == NIFParseWrap.ErrorCode.success)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 deserializeDatas.Add(inId, tmpList);
             }

@@ -29,7 +29,7 @@ namespace ENST
             //EDSDK初期化
             err = com.selnevel.eos.EOSCore.getInstance().initialize();
             //DPP ERRDC　暗号化モジュールの初期化
-            DotnetEdsNIFParse.NIFParseUtil.ErrorDetailToString(DotnetEdsNIFParse.NIFParseWrap.ErrorCode.Success);
+            DotnetEdsNIFParse.NIFParseUtil.ErrorDetailToString(DotnetEdsNIFParse.NIFParseWrap.ErrorCode.EDS_ERR_OK);
             DotnetEdsNIFParse.NIFParseWrap.EdsCfpInitialize();
 
             //CryptFileへのデータ読み込み

@@ -56,13 +56,13 @@ namespace ENST
                 case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_FTP:
                     ret = ENST.Resources.ActsEdit_Picker_Choise_FTP;
                     break;
-                case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_BR:
+                case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_BROWSERREMOTE:
                     ret = ENST.Resources.ActsEdit_Picker_Choise_BR;
                     break;
-                case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_EU:
+                case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_PTP_PC:
                     ret = ENST.Resources.ActsEdit_Picker_Choise_EU;
                     break;
-                case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_SP:
+                case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_PTP_MOBILE:
                     ret = ENST.Resources.ActsEdit_Picker_Choise_SP;
                     break;
                 default:
@@ -147,10 +147,10 @@ namespace ENST
                 case NIFParseWrap.NETWORK_FTP_PATH_OPTION_N.NETWORK_FTP_PATH_OPTION_INVALID:         /* Invalid                                        */
                     ret = ENST.Resources.COMMON_Picker_Choise_Invalid;
                     break;
-                case NIFParseWrap.NETWORK_FTP_PATH_OPTION_N.NETWORK_FTP_PATH_OPTION_DEFAULT:          
+                case NIFParseWrap.NETWORK_FTP_PATH_OPTION_N.NETWORK_FTP_PATH_OPTION_OFF:          
                     ret = ENST.Resources.FTPSetting_Picker_Choise_PathOption_DefaultSetting;
                     break;
-                case NIFParseWrap.NETWORK_FTP_PATH_OPTION_N.NETWORK_FTP_PATH_OPTION_CAMERA:         
+                case NIFParseWrap.NETWORK_FTP_PATH_OPTION_N.NETWORK_FTP_PATH_OPTION_ON:         
                     ret = ENST.Resources.FTPSetting_Picker_Choise_PathOption_Camera;
                     break;
                 default:
@@ -190,10 +190,10 @@ namespace ENST
                 case NIFParseWrap.NETWORK_FTP_OPTION_N.NETWORK_FTP_OPTION_INVALID:         /* Invalid                                        */
                     ret = ENST.Resources.COMMON_Picker_Choise_Invalid;
                     break;
-                case NIFParseWrap.NETWORK_FTP_OPTION_N.NETWORK_FTP_OPTION_NOT_PERMIT:
+                case NIFParseWrap.NETWORK_FTP_OPTION_N.NETWORK_FTP_OPTION_OFF:
                     ret = ENST.Resources.FTPSetting_Picker_Choise_FtpOption_NotPermitOverwrite;
                     break;
-                case NIFParseWrap.NETWORK_FTP_OPTION_N.NETWORK_FTP_OPTION_PERMIT:
+                case NIFParseWrap.NETWORK_FTP_OPTION_N.NETWORK_FTP_OPTION_ON:
                     ret = ENST.Resources.FTPSetting_Picker_Choise_FtpOption_PermitOverwrite;
                     break;
                 default:
@@ -276,10 +276,10 @@ namespace ENST
             string ret = null;
             switch (inValue)
             {
-                case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_NOT_TRUST: 
+                case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_FALSE: 
                     ret = ENST.Resources.COMMON_Picker_NotTrust;
                     break;
-                case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_TRUST:
+                case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_TRUE:
                     ret = ENST.Resources.COMMON_Picker_Trust;
                     break;
                 default:
@@ -317,7 +317,7 @@ namespace ENST
             string ret = null;
             switch (inValue)
             {
-                case NIFParseWrap.NETWORK_FTPS_DATA_N.NETWORK_FTPS_DATA_CLEAR: 
+                case NIFParseWrap.NETWORK_FTPS_DATA_N.NETWORK_FTPS_DATA_PLAIN: 
                     ret = ENST.Resources.COMMON_Picker_NotCipher;
                     break;
                 case NIFParseWrap.NETWORK_FTPS_DATA_N.NETWORK_FTPS_DATA_CIPHER:
@@ -367,7 +367,7 @@ namespace ENST
                 case NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER:    /* Ether                                          */
                     ret = ENST.Resources.NwstSetting_Picker_Choise_NWInterface_Ether;
                     break;
-                case NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_IN_WIRELESS:    /* InWireless                                     */
+                case NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS:    /* InWireless                                     */
                     ret = ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless;
                     break;
                 case NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_WFT_WIRELESS:    /* WFTWireless                                    */
@@ -410,7 +410,7 @@ namespace ENST
                 case NIFParseWrap.NETWORK_PROXY_SERVER_N.NETWORK_PROXY_SERVER_INVALID:         /* Invalid                                        */
                     ret = ENST.Resources.COMMON_Picker_Choise_Invalid;
                     break;
-                case NIFParseWrap.NETWORK_PROXY_SERVER_N.NETWORK_PROXY_SERVER_NOT_USE:
+                case NIFParseWrap.NETWORK_PROXY_SERVER_N.NETWORK_PROXY_SERVER_NO_USE:
                     ret = ENST.Resources.COMMON_Picker_Choise_NoUse;
                     break;
                 case NIFParseWrap.NETWORK_PROXY_SERVER_N.NETWORK_PROXY_SERVER_USE:

@@ -1,5 +1,5 @@
 using System;
-using DotnetEdsNIFParse.NIFParseWrap;
+using static DotnetEdsNIFParse.NIFParseWrap;
 using System.Linq;
 
 namespace ENST
@@ -41,7 +41,7 @@ namespace ENST
                 case NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_INVALID:
                     retStr = Resources.COMMON_Picker_Choise_Invalid;
                     break;
-                case NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NOT_USE:
+                case NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE:
                     retStr = Resources.COMMON_Picker_Choise_NoUse;
                     break;
                 case NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL:
@@ -94,22 +94,22 @@ namespace ENST
                     break;
                 // Link-local and DHCP both read as plain "Auto"; the picker does not tell them
                 // apart.
-                case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_AUTO_LINKLOCAL:
+                case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_AUTO_IP:
                     retStr = Resources.TCPIPSetting_Choise_Auto;
                     break;
-                case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_AUTO_DHCP:
+                case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT:
                     retStr = Resources.TCPIPSetting_Choise_Auto;
                     break;
                 case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL:
                     retStr = Resources.TCPIPSetting_Choise_Manual;
                     break;
                 // The suffix is a fixed untranslated string added to the localized Auto label.
-                case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_AUTO_LINKLOCAL_UNMATCH_TCPIP_V6:
+                case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_AUTO_IP_UNMATCH_TCPIP_V6:
                     retStr = Resources.TCPIPSetting_Choise_Auto + "(NOT_AVAIRABLE)";
                     break;
                 // IPv6 manual uses the common Manual label, not the TCP/IP one used for IPv4
                 // manual.
-                case NETWORK_IP_ADDRESSING_N.NETWORK_IPV6_ADDRESSING_MANUAL:
+                case NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_IPV6_MANUAL:
                     retStr = Resources.COMMON_Picker_Choise_Manual;
                     break;
                 default:
@@ -201,24 +201,24 @@ namespace ENST
                     break;
                 // Each WPA mode is shown with a wider label than its enum name, for example
                 // WPA2PSK reads as the WPA2/WPA3 Personal label.
-                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA2PSK:
+                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA2_PSK:
                     retStr = Resources.WirelessLANSetting_Choise_NWAuth_WPA2WPA3Personal;
                     break;
-                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPAPSK_WPA2PSK:
+                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA_WPA2_PSK:
                     retStr = Resources.WirelessLANSetting_Choise_NWAuth_WPAWPA2WPA3Personal;
                     break;
-                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPAPSK_WPA2PSK_MIXED:
+                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA_WPA2_EAP:
                     retStr = Resources.WirelessLANSetting_Choise_NWAuth_WPAWPA2WPA3Enterprise;
                     break;
-                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA3_ENTERPRISE_MODE_192:
+                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA3_EAP_192BIT:
                     retStr = Resources.WirelessLANSetting_Choise_NWAuth_WPA3Enterprise192bit;
                     break;
                 // The two wireless security modes share this enum with the authentication modes
                 // and get their own labels.
-                case NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_SEC_MODE_NONE:
+                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_OPEN_NONE:
                     retStr = Resources.WirelessLANSetting_Choise_NWAuth_None;
                     break;
-                case NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_SEC_MODE_ENHANCED_OPEN:
+                case NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_ENHANCEDOPEN:
                     retStr = Resources.WirelessLANSetting_Choise_NWAuth_EnhancedOpen;
                     break;
                 default:
@@ -261,13 +261,13 @@ namespace ENST
                 case NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_INVALID:
                     retStr = Resources.COMMON_Picker_Choise_Invalid;
                     break;
-                case NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_INFRA:
+                case NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_INFRASTRUCTURE:
                     retStr = Resources.WirelessLANSetting_Choise_Connection_Infra;
                     break;
-                case NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_ADHOC_AUTO:
+                case NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_AUTO:
                     retStr = Resources.WirelessLANSetting_Choise_Connection_CameraAP_Auto;
                     break;
-                case NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_ADHOC_MANUAL:
+                case NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL:
                     retStr = Resources.WirelessLANSetting_Choise_Connection_CameraAP_Manual;
                     break;
                 default:
@@ -433,7 +433,7 @@ namespace ENST
                 case NETWORK_ENCRYPTION_N.NETWORK_ENCRYPTION_TKIP_AES_MIXED:
                     retStr = Resources.WirelessLANSetting_Choise_Encryption_TKIP_AES_MIXED;
                     break;
-                case NETWORK_ENCRYPTION_N.NETWORK_ENCRYPTION_WEP64_OR_WEP128:
+                case NETWORK_ENCRYPTION_N.NETWORK_ENCRYPTION_WEP:
                     retStr = Resources.WirelessLANSetting_Choise_Encryption_WEP;
                     break;
                 default:
@@ -455,26 +455,26 @@ namespace ENST
             string retStr = null;
             switch (inValue)
             {
-                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_INVALID:
+                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_INVALID:
                     retStr = Resources.COMMON_Picker_Choise_Invalid;
                     break;
-                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_ASCII_5:
+                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_ASCII_5:
                     retStr = Resources.COMMON_Picker_Choise_String + "(ASCII_5)";
                     break;
-                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_ASCII_13:
+                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_ASCII_13:
                     retStr = Resources.COMMON_Picker_Choise_String + "(ASCII_13)";
                     break;
-                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_ASCII_8_TO_63:
+                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_ASCII_8_TO_63:
                     retStr = Resources.COMMON_Picker_Choise_String + "(ASCII_8_TO_63)";
                     break;
 
-                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_HEX_10:
+                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_HEX_10:
                     retStr = Resources.COMMON_Picker_Choise_HEX + "(HEX_10)";
                     break;
-                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_HEX_26:
+                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_HEX_26:
                     retStr = Resources.COMMON_Picker_Choise_HEX + "(HEX_26)";
                     break;
-                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_HEX_64:
+                case NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_HEX_64:
                     retStr = Resources.COMMON_Picker_Choise_HEX + "(HEX_64)";
                     break;
                 default:

@@ -54,7 +54,7 @@ namespace ENST
             this.data = new NifData();
             // A parse failure returns before any state is set.
             DotnetEdsNIFParse.NIFParseWrap.ErrorCode ret = this.data.Deserialize(inData);
-            if (ret != DotnetEdsNIFParse.NIFParseWrap.ErrorCode.NO_ERR)
+            if (ret != DotnetEdsNIFParse.NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 System.Console.Write("Error: Deserialize Error: ");
                 System.Console.WriteLine(ret.ToString());
@@ -76,7 +76,7 @@ namespace ENST
         {
             this.data = new NifData();
             DotnetEdsNIFParse.NIFParseWrap.ErrorCode ret = this.data.Deserialize(inData);
-            if (ret != DotnetEdsNIFParse.NIFParseWrap.ErrorCode.NO_ERR)
+            if (ret != DotnetEdsNIFParse.NIFParseWrap.ErrorCode.EDS_ERR_OK)
             {
                 System.Console.Write("Error: Deserialize Error: ");
                 System.Console.WriteLine(ret.ToString());
@@ -117,7 +117,7 @@ namespace ENST
 
             foreach (ActsBox actsBox in NifData.Data.Nset.ActsBox)
             {
-                if(actsBox.Mode != NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORKCOMMUNICATION_MODE_FTP)
+                if(actsBox.Mode != NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_FTP)
                 {
                     isNotFtpData = true;
                 }

@@ -1,6 +1,5 @@
 namespace ENST.CameraMacAddress;
 
-using CommunityToolkit.Maui.Extensions;
 
 ///
 /// MACアドレス表示画面
@@ -42,11 +41,11 @@ public partial class CameraMacAddressView : ContentView
     private void InitializeLabel()
     {
         // Wifi
-        this.WifiMacAddressLabel.Text = Resources.COMMON_Label_MacAddress + " (" + Resources.NwstSetting_Picker_Choise_NWInterface_InWireless + ")";
+        this.WifiMacAddressLabel.Text = ENST.Resources.COMMON_Label_MacAddress + " (" + ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless + ")";
         // WFT
-        this.WftMacAddressLabel.Text = Resources.COMMON_Label_MacAddress + " (" + Resources.NwstSetting_Picker_Choise_NWInterface_WFTWireless + ")";
+        this.WftMacAddressLabel.Text = ENST.Resources.COMMON_Label_MacAddress + " (" + ENST.Resources.NwstSetting_Picker_Choise_NWInterface_WFTWireless + ")";
         // Ether
-        this.EthernetMacAddressLabel.Text = Resources.COMMON_Label_MacAddress + " (" + Resources.NwstSetting_Picker_Choise_NWInterface_Ether + ")";
+        this.EthernetMacAddressLabel.Text = ENST.Resources.COMMON_Label_MacAddress + " (" + ENST.Resources.NwstSetting_Picker_Choise_NWInterface_Ether + ")";
     }
 
     ///

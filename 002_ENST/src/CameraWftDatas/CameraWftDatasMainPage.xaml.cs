@@ -1,7 +1,4 @@
-using ENST.DisplayAlertCommon;
-using ENST.NetworkSettingWizard.Comm;
 using Microsoft.Maui.Controls;
-using NESDK;
 using System.Xml.Serialization;
 
 namespace ENST.CameraWftDatas;

@@ -1,8 +1,5 @@
 using System;
-using ENST.DisplayAlertCommon;
-using ENST.NetworkSettingWizard.Comm;
 using Microsoft.Maui.Controls;
-using NESDK;
 
 namespace ENST.CameraWftDatas;
 
@@ -50,37 +47,37 @@ public partial class CameraWftDatasMainView : ContentView
                 switch (error)
                 {
                     case CameraWftDatasViewModel.ErrorWftDataAction.Success:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.CameraWftDatas_Msg_Success, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.CameraWftDatas_Msg_Success, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.CamNotConnect:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.CameraWftDatas_Msg_CamNotConnect, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.CameraWftDatas_Msg_CamNotConnect, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.NotSelect:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.CameraWftDatas_Msg_NotSelect, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.CameraWftDatas_Msg_NotSelect, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.CommandFail:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.CameraWftDatas_Msg_CommandFail, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.CameraWftDatas_Msg_CommandFail, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.Index:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.CameraWftDatas_Msg_Index, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.CameraWftDatas_Msg_Index, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.InValid:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.COMMON_Msg_Setting_None, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.COMMON_Msg_Setting_None, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.InValidData:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.COMMON_Msg_Data_Invalid, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.COMMON_Msg_Data_Invalid, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.AlreadyExistData:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.TopFile_Msg_AlreadyRegisterd, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.TopFile_Msg_AlreadyRegisterd, ENST.Resources.COMMON_Button_OK);
                         break;
                     case CameraWftDatasViewModel.ErrorWftDataAction.IsSelect:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.COMMON_Msg_Error_Delete_UnderUsing, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.COMMON_Msg_Error_Delete_UnderUsing, ENST.Resources.COMMON_Button_OK);
                         break;
                     // A cancelled write shows no dialog.
                     case CameraWftDatasViewModel.ErrorWftDataAction.WriteCancel:
                         break;
                     default:
-                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, Resources.CameraWftDatas_Msg_Unknown, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(vm.ActionName, ENST.Resources.CameraWftDatas_Msg_Unknown, ENST.Resources.COMMON_Button_OK);
                         break;
                 }
 

@@ -1,6 +1,3 @@
-using ENST.Parser;
-using ENST.PDA;
-
 namespace ENST.FTPSetting;
 
 /// <summary>

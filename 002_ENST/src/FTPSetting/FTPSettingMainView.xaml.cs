@@ -88,7 +88,7 @@ public partial class FTPSettingMainView : ContentView
         try
         {
             if (mode == NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTP
-                || mode == NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPSE)
+                || mode == NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPS)
             {
                 string userName = vm.InputFtpUserName;
                 string password = vm.InputFtpUserPass;
@@ -118,9 +118,9 @@ public partial class FTPSettingMainView : ContentView
                         param.usePassive = false;
                     }
 
-                    if (mode == NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPSE)
+                    if (mode == NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPS)
                     {
-                        param.isTrust = vm.SelectedFsts.Value == NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_TRUST;
+                        param.isTrust = vm.SelectedFsts.Value == NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_TRUE;
                         param.allowInvalidFtpsCertificateForThisConnection = allowInvalidFtpsCertificateForThisConnection;
 
                         // CertPathの設定
@@ -139,7 +139,7 @@ public partial class FTPSettingMainView : ContentView
                     {
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_InvalidPortNumber, "", Resources.COMMON_Button_OK);
+                            await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_InvalidPortNumber, "", ENST.Resources.COMMON_Button_OK);
                         });
                         break;
                     }
@@ -151,7 +151,7 @@ public partial class FTPSettingMainView : ContentView
                         {
                             await MainThread.InvokeOnMainThreadAsync(async () =>
                             {
-                                await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoGetFolderList, "", Resources.COMMON_Button_OK);
+                                await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoGetFolderList, "", ENST.Resources.COMMON_Button_OK);
                             });
                         });
                         break;
@@ -164,7 +164,7 @@ public partial class FTPSettingMainView : ContentView
                         // An FTPS certificate failure is retried once, after the user agrees. The
                         // override lives only in this local variable, so it applies to this browse
                         // session and is never saved.
-                        if (mode == NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPSE
+                        if (mode == NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPS
                             && IsFtpsCertificateValidationFailure(folderList?.Message)
                             && !allowInvalidFtpsCertificateForThisConnection)
                         {
@@ -186,24 +186,24 @@ public partial class FTPSettingMainView : ContentView
                             // this view may be hidden when the request fails.
                             if (PageManager.Instance.CurrentPage == PageManager.PAGE_TYPE.PAGE_ACTS) // 参照画面は非表示の場合があるので、ACTS画面がアクティブの場合のみ表示する。
                             {
-                                await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoGetFolderList, folderList?.Message ?? "", Resources.COMMON_Button_OK);
+                                await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoGetFolderList, folderList?.Message ?? "", ENST.Resources.COMMON_Button_OK);
                             }
                         });
                         break;
                     }
 
                     // 新規作成用の項目を追加
-                    folderList.ItemList.Add("<" + Resources.FTPSetting_Select_CreateNewFolder + ">");
+                    folderList.ItemList.Add("<" + ENST.Resources.FTPSetting_Select_CreateNewFolder + ">");
 
                     // フォルダを選択するダイアログを表示
                     // 決定ボタン以外は、フォルダ名を表示する
-                    string selectedPath = Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
+                    string selectedPath = ENST.Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
 
                     string result = "";
 
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        result = await CommonMessageUtil.DisplayActionSheetDialog(selectedPath, Resources.COMMON_Button_Decide, Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
+                        result = await CommonMessageUtil.DisplayActionSheetDialog(selectedPath, ENST.Resources.COMMON_Button_Decide, ENST.Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
                     });
 
                     // キャンセルは対象外
@@ -213,18 +213,18 @@ public partial class FTPSettingMainView : ContentView
                     }
 
                     // 「選択」の場合はループ終了
-                    if (result.Equals(Resources.COMMON_Button_Decide))
+                    if (result.Equals(ENST.Resources.COMMON_Button_Decide))
                     {
                         selectFinish = true;
                     }
                     // 「上のフォルダ」の場合は、技術パスを変更してループ継続
-                    else if (result.Equals(Resources.COMMON_Button_UpFolder))
+                    else if (result.Equals(ENST.Resources.COMMON_Button_UpFolder))
                     {
                         if (searchPath.Equals("/"))
                         {
                             await MainThread.InvokeOnMainThreadAsync(async () =>
                             {
-                                await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoUpperFolder, "", Resources.COMMON_Button_OK);
+                                await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoUpperFolder, "", ENST.Resources.COMMON_Button_OK);
                             });
                         }
                         else
@@ -243,12 +243,12 @@ public partial class FTPSettingMainView : ContentView
                         }
                     }
                     // 「<新規フォルダを作成する>」の場合は、フォルダの名前を入力するダイアログを表示し、入力されたフォルダ名でフォルダを作成する
-                    else if (result.Equals("<" + Resources.FTPSetting_Select_CreateNewFolder + ">"))
+                    else if (result.Equals("<" + ENST.Resources.FTPSetting_Select_CreateNewFolder + ">"))
                     {
                         string inputResult = null;
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            inputResult = await CommonMessageUtil.DisplayPromptDialog(Resources.FTPSetting_Msg_NewFolderName, Resources.FTPSetting_Msg_PleaseInputNewFolderName);
+                            inputResult = await CommonMessageUtil.DisplayPromptDialog(ENST.Resources.FTPSetting_Msg_NewFolderName, ENST.Resources.FTPSetting_Msg_PleaseInputNewFolderName);
                         });
 
                         if (inputResult != null && !inputResult.Equals(""))
@@ -262,7 +262,7 @@ public partial class FTPSettingMainView : ContentView
                             {
                                 await MainThread.InvokeOnMainThreadAsync(async () =>
                                 {
-                                    await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_InvalidFolderName, "", Resources.COMMON_Button_OK);
+                                    await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_InvalidFolderName, "", ENST.Resources.COMMON_Button_OK);
                                 });
                             }
                         }
@@ -299,7 +299,7 @@ public partial class FTPSettingMainView : ContentView
                     {
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_InvalidFolderPath, "", Resources.COMMON_Button_OK);
+                            await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_InvalidFolderPath, "", ENST.Resources.COMMON_Button_OK);
                         });
                     }
                     // 選択結果反映
@@ -330,7 +330,7 @@ public partial class FTPSettingMainView : ContentView
                 {
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoGetFolderList, "", Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoGetFolderList, "", ENST.Resources.COMMON_Button_OK);
                     });
                     return;
                 }
@@ -345,7 +345,7 @@ public partial class FTPSettingMainView : ContentView
                 {
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_InvalidPortNumber, "", Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_InvalidPortNumber, "", ENST.Resources.COMMON_Button_OK);
                     });
                     return;
                 }
@@ -355,7 +355,7 @@ public partial class FTPSettingMainView : ContentView
                 {
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoGetFolderList, "", Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoGetFolderList, "", ENST.Resources.COMMON_Button_OK);
                     });
                     return;
                 }
@@ -379,7 +379,7 @@ public partial class FTPSettingMainView : ContentView
                     // 3/4 要件反映し、ホストキー表示不可時にエラー表示
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoGetFolderList, ex.Message, Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoGetFolderList, ex.Message, ENST.Resources.COMMON_Button_OK);
                     });
                     return;
                 }
@@ -412,7 +412,7 @@ public partial class FTPSettingMainView : ContentView
                         string errorMessage = folderList?.Message ?? "";
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoGetFolderList, errorMessage, Resources.COMMON_Button_OK);
+                            await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoGetFolderList, errorMessage, ENST.Resources.COMMON_Button_OK);
                         });
                         return;
                     }
@@ -449,16 +449,16 @@ public partial class FTPSettingMainView : ContentView
                     folderList.ItemList = dest;
 
                     // 新規作成用の項目を追加
-                    folderList.ItemList.Add("<" + Resources.FTPSetting_Select_CreateNewFolder + ">");
+                    folderList.ItemList.Add("<" + ENST.Resources.FTPSetting_Select_CreateNewFolder + ">");
 
                     // フォルダを選択するダイアログを表示
-                    string selectedPath = Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
+                    string selectedPath = ENST.Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
 
                     string result = "";
 
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        result = await CommonMessageUtil.DisplayActionSheetDialog(selectedPath, Resources.COMMON_Button_Decide, Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
+                        result = await CommonMessageUtil.DisplayActionSheetDialog(selectedPath, ENST.Resources.COMMON_Button_Decide, ENST.Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
                     });
 
                     // キャンセルは対象外
@@ -468,12 +468,12 @@ public partial class FTPSettingMainView : ContentView
                     }
 
                     // 「選択」の場合はループ終了
-                    if (result.Equals(Resources.COMMON_Button_Decide))
+                    if (result.Equals(ENST.Resources.COMMON_Button_Decide))
                     {
                         selectFinish = true;
                     }
                     // 「上のフォルダ」の場合は、技術パスを変更してループ継続
-                    else if (result.Equals(Resources.COMMON_Button_UpFolder))
+                    else if (result.Equals(ENST.Resources.COMMON_Button_UpFolder))
                     {
                         // The user cannot go above the root learned from the first listing. Inside
                         // it, "/home/u/docs" becomes "/home/u".
@@ -481,7 +481,7 @@ public partial class FTPSettingMainView : ContentView
                         {
                             await MainThread.InvokeOnMainThreadAsync(async () =>
                             {
-                                await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_NoUpperFolder, "", Resources.COMMON_Button_OK);
+                                await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_NoUpperFolder, "", ENST.Resources.COMMON_Button_OK);
                             });
                         }
                         else
@@ -491,12 +491,12 @@ public partial class FTPSettingMainView : ContentView
                         }
                     }
                     // 「<新規フォルダを作成する>」の場合は、フォルダの名前を入力するダイアログを表示し、入力されたフォルダ名でフォルダを作成する
-                    else if (result.Equals("<" + Resources.FTPSetting_Select_CreateNewFolder + ">"))
+                    else if (result.Equals("<" + ENST.Resources.FTPSetting_Select_CreateNewFolder + ">"))
                     {
                         string inputResult = null;
                         await MainThread.InvokeOnMainThreadAsync(async () =>
                         {
-                            inputResult = await CommonMessageUtil.DisplayPromptDialog(Resources.FTPSetting_Msg_NewFolderName, Resources.FTPSetting_Msg_PleaseInputNewFolderName);
+                            inputResult = await CommonMessageUtil.DisplayPromptDialog(ENST.Resources.FTPSetting_Msg_NewFolderName, ENST.Resources.FTPSetting_Msg_PleaseInputNewFolderName);
                         });
 
                         if (inputResult != null && !inputResult.Equals(""))
@@ -511,7 +511,7 @@ public partial class FTPSettingMainView : ContentView
                             {
                                 await MainThread.InvokeOnMainThreadAsync(async () =>
                                 {
-                                    await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_InvalidFolderName, "", Resources.COMMON_Button_OK);
+                                    await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_InvalidFolderName, "", ENST.Resources.COMMON_Button_OK);
                                 });
                             }
                         }
@@ -538,7 +538,7 @@ public partial class FTPSettingMainView : ContentView
                 {
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await CommonMessageUtil.DisplayAlertDialog(Resources.FTPSetting_Msg_InvalidFolderPath, "", Resources.COMMON_Button_OK);
+                        await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.FTPSetting_Msg_InvalidFolderPath, "", ENST.Resources.COMMON_Button_OK);
                     });
                 }
                 // 選択結果反映
@@ -575,10 +575,10 @@ public partial class FTPSettingMainView : ContentView
         return MainThread.InvokeOnMainThreadAsync(async () =>
         {
             bool confirmed = await CommonMessageUtil.DisplayAlertDialog(
-                Resources.COMMON_Msg_Warning,
-                Resources.FTPSetting_Msg_FtpsTrustOverrideConfirm,
-                Resources.COMMON_Button_Yes,
-                Resources.COMMON_Button_No);
+                ENST.Resources.COMMON_Msg_Warning,
+                ENST.Resources.FTPSetting_Msg_FtpsTrustOverrideConfirm,
+                ENST.Resources.COMMON_Button_Yes,
+                ENST.Resources.COMMON_Button_No);
 
             return confirmed;
         });
@@ -591,10 +591,10 @@ public partial class FTPSettingMainView : ContentView
             // 3/4 不正ホスト警告modalはHTML/MAUI UI構造制約で大きなUI置き換え等は行わず、MAUIのDisplayAlert等で対応する
             string hostKeyMessage = CreateSftpHostKeyMessage(hostKeyInfo);
             bool confirmed = await CommonMessageUtil.DisplayAlertDialog(
-                Resources.COMMON_Msg_Warning,
+                ENST.Resources.COMMON_Msg_Warning,
                 hostKeyMessage,
-                Resources.COMMON_Button_Yes,
-                Resources.COMMON_Button_No);
+                ENST.Resources.COMMON_Button_Yes,
+                ENST.Resources.COMMON_Button_No);
 
             return confirmed;
         });
@@ -605,9 +605,9 @@ public partial class FTPSettingMainView : ContentView
     /// </summary>
     string CreateSftpHostKeyMessage(FtpManager.SftpHostKeyInfo hostKeyInfo)
     {
-        return Resources.FTPSetting_Msg_SftpCheckServerFingerprint + "\n" +
+        return ENST.Resources.FTPSetting_Msg_SftpCheckServerFingerprint + "\n" +
             WrapAlertText(hostKeyInfo.Sha256Fingerprint, 32) + "\n" +
-            Resources.FTPSetting_Msg_TrustServerAndConnect;
+            ENST.Resources.FTPSetting_Msg_TrustServerAndConnect;
     }
 
     /// <summary>
@@ -674,14 +674,14 @@ public partial class FTPSettingMainView : ContentView
             case ENSTError.ERROR_CODE.ENST_ERROR_FILE_CANCEL:
                 break;
             default:
-                await CommonMessageUtil.DisplayAlertDialog(Resources.TopFile_Msg_ReadFileErr, "", Resources.COMMON_Button_OK);
+                await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.TopFile_Msg_ReadFileErr, "", ENST.Resources.COMMON_Button_OK);
                 break;
         }
     }
 
     private void Picker_LoginMethodChanged(object sender, EventArgs e)
     {
-        if (vm.SelectedLoginMethod.Name.Equals(Resources.FTPSetting_Choice_Annonymous))
+        if (vm.SelectedLoginMethod.Name.Equals(ENST.Resources.FTPSetting_Choice_Annonymous))
         {
             FTP_UserName_Form.IsVisible = false;
             FTP_UserPass_Form.IsVisible = false;
@@ -729,7 +729,7 @@ public partial class FTPSettingMainView : ContentView
                 }
                 break;
 
-            case NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPSE:
+            case NIFParseWrap.NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPS:
                 FTP_PassiveMode_Form.IsVisible = true;
                 FTP_UserSetting_Form.IsVisible = true;
                 FTP_ProxySetting_Form.IsVisible = false;
@@ -801,14 +801,14 @@ public partial class FTPSettingMainView : ContentView
         switch (vm.SelectedFsts.Value)
         {
             // 信頼しない
-            case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_UNTRUST:
+            case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_FALSE:
 
                 FTPS_CertReferButton.IsVisible = true;
                 FTPS_CertFileName.IsVisible = true;
 
                 break;
             // 信頼する
-            case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_TRUST:
+            case NIFParseWrap.NETWORK_FTPS_TRUST_N.NETWORK_FTPS_TRUST_TRUE:
 
                 FTPS_CertReferButton.IsVisible = false;
                 FTPS_CertFileName.IsVisible = false;

@@ -1,6 +1,6 @@
 using ENST;
 using System.Collections.Generic;
-using DotnetEdsNIFParse.NIFParseWrap;
+using static DotnetEdsNIFParse.NIFParseWrap;
 using System.ComponentModel;
 using static System.Net.Mime.MediaTypeNames;
 using System.Security.Cryptography;

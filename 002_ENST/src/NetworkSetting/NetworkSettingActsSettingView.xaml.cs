@@ -167,10 +167,10 @@ namespace ENST.NetworkSetting
                 }
                 string name = selecedItem.Anme_ForDisp;
                 if (await CommonMessageUtil.DisplayAlertDialog(
-                    Resources.COMMON_Button_DeleteSetting,
-                    Resources.NetworkSettingActs_Msg_DeleteSettingCinfirm + "\n " + name,
-                    Resources.COMMON_Button_Delete,
-                    Resources.COMMON_Button_Cancel))
+                    ENST.Resources.COMMON_Button_DeleteSetting,
+                    ENST.Resources.NetworkSettingActs_Msg_DeleteSettingCinfirm + "\n " + name,
+                    ENST.Resources.COMMON_Button_Delete,
+                    ENST.Resources.COMMON_Button_Cancel))
                 {
                     vm.DeletePrimaryItem(selecedItem);
                 }
@@ -220,10 +220,10 @@ namespace ENST.NetworkSetting
             }
             string name = selecedItem.Anme_ForDisp;
             if (await CommonMessageUtil.DisplayAlertDialog(
-                Resources.COMMON_Button_DeleteSetting,
-                Resources.NetworkSettingNwst_Msg_DeleteSettingCinfirm + "\n " + name,
-                Resources.COMMON_Button_Delete,
-                Resources.COMMON_Button_Cancel))
+                ENST.Resources.COMMON_Button_DeleteSetting,
+                ENST.Resources.NetworkSettingNwst_Msg_DeleteSettingCinfirm + "\n " + name,
+                ENST.Resources.COMMON_Button_Delete,
+                ENST.Resources.COMMON_Button_Cancel))
             {
                 vm.DeleteSecondaryItem(selecedItem);
                 // Nothing stays selected after the delete, so the secondary buttons are turned

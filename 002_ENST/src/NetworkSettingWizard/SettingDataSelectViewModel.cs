@@ -1,7 +1,7 @@
 namespace ENST.NetworkSettingWizard;
 
 using System.ComponentModel;
-using DotnetEdsNIFParse.NIFParseWrap;
+using static DotnetEdsNIFParse.NIFParseWrap;
 
 
 // STEP1〜ステップ数に合わせて、データバインド用のViewModelを作成

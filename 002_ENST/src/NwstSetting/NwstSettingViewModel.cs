@@ -1,5 +1,5 @@
-using DotnetEdsNIFParse.NetIfConfig.Driver;
-using DotnetEdsNIFParse.NIFParseWrap;
+using DotnetEdsNIFParse;
+using static DotnetEdsNIFParse.NIFParseWrap;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -22,7 +22,7 @@ namespace ENST.NwstSetting
         }
 
         //local copy used for data store access.
-        private IDataStore<ENST.NetworkSettingWizard.NwstBox> nwstBoxDataStore = DataManager.Instance.NwstBoxDataStore;
+        private IDataStore<NwstBox> nwstBoxDataStore = DataManager.Instance.NwstBoxDataStore;
         public NwstBox EditingItem { get; private set; }
 
         /// <summary>
@@ -67,8 +67,8 @@ namespace ENST.NwstSetting
             // only its stored type.
             if (PageManager.Instance.IsNwstSettingNew)
             {
-                WirelessConnectMethodChoiceList.Add(new NetworkWirelessConnection(NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.INFRASTRUCTURE));
-                WirelessConnectMethodChoiceList.Add(new NetworkWirelessConnection(NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.CAMERA_AP));
+                WirelessConnectMethodChoiceList.Add(new NetworkWirelessConnection(NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_INFRASTRUCTURE));
+                WirelessConnectMethodChoiceList.Add(new NetworkWirelessConnection(NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL));
             }
             else
             {
@@ -135,7 +135,7 @@ namespace ENST.NwstSetting
                     ActsBox targetActsBox = new ActsBox();
                     foreach (var item in DataManager.Instance.EditingNset.ActsBox)
                     {
-                        if (item.Mode != NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.USB_STORAGE)
+                        if (item.Mode != NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_USB_STORAGE)
                         {
                             targetActsBox = item;
                         }
@@ -145,20 +145,20 @@ namespace ENST.NwstSetting
                     // leaves the list as it was.
                     switch (targetActsBox.Mode)
                     {
-                        case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.CAMERA_AP:
+                        case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_CAMERA_AP:
                             networkInterfaceList = new List<NetworkInterface>();
-                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.EHERNET));
-                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.WIRELESS));
-                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.BANDING_EHERNET_WIRELESS));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER_WIRELESS_BONDING));
                             break;
-                        case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.SERVER_DOWNLOAD:
+                        case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_SERVER_DOWNLOAD:
                             networkInterfaceList = new List<NetworkInterface>();
-                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.EHERNET));
-                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.BANDING_EHERNET_WIRELESS));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER_WIRELESS_BONDING));
                             break;
-                        case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.INFRASTRUCTURE:
+                        case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_INFRASTRUCTURE:
                             networkInterfaceList = new List<NetworkInterface>();
-                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.WIRELESS));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS));
                             break;
                         default:
                             break;
@@ -168,9 +168,9 @@ namespace ENST.NwstSetting
                 {
                     // Non-FTP-restricted settings offer all three interfaces.
                     networkInterfaceList = new List<NetworkInterface>();
-                    networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.EHERNET));
-                    networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.WIRELESS));
-                    networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.BANDING_EHERNET_WIRELESS));
+                    networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER));
+                    networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS));
+                    networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER_WIRELESS_BONDING));
                 }
             }
             else
@@ -320,42 +320,42 @@ namespace ENST.NwstSetting
             if (EditingItem.Wset == null)
                 return;
 
-            if (EditingItem.Wset.Ctyp == NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.ADHOC)
+            if (EditingItem.Wset.Ctyp == NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL)
             {
                 EditingItem.V6us = false;
 
-                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.MANUAL;
+                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL;
                 EditingItem.Ipv4.Ipad = NetworkCommonUtil.ConvertIPv4StrToByte("192.168.1.2");
                 EditingItem.Ipv4.Sbnm = NetworkCommonUtil.ConvertIPv4StrToByte("255.255.255.0");
                 EditingItem.Ipv4.Gwad = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
                 EditingItem.Ipv4.Pdns = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
-                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
 
                 EditingItem.Ipv6.Ivms = false;
                 EditingItem.Ipv6.V6ad = "";
                 EditingItem.Ipv6.V6pf = 64;
                 EditingItem.Ipv6.V6gw = "";
                 EditingItem.Ipv6.V6pd = "";
-                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
 
             }
             else
             {
                 EditingItem.V6us = false;
 
-                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.MANUAL;
+                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL;
                 EditingItem.Ipv4.Ipad = NetworkCommonUtil.ConvertIPv4StrToByte("192.168.1.2");
                 EditingItem.Ipv4.Sbnm = NetworkCommonUtil.ConvertIPv4StrToByte("255.255.255.0");
                 EditingItem.Ipv4.Gwad = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
                 EditingItem.Ipv4.Pdns = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
-                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
 
                 EditingItem.Ipv6.Ivms = false;
                 EditingItem.Ipv6.V6ad = "";
                 EditingItem.Ipv6.V6pf = 64;
                 EditingItem.Ipv6.V6gw = "";
                 EditingItem.Ipv6.V6pd = "";
-                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
             }
             NotifyPropertyChanged("EditingItem");
         }
@@ -371,23 +371,23 @@ namespace ENST.NwstSetting
                 return;
             if (EditingItem.Wset == null)
                 return;
-            if (EditingItem.Wset.Ctyp == NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.INFRASTRUCTURE)
+            if (EditingItem.Wset.Ctyp == NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_INFRASTRUCTURE)
             {
                 EditingItem.V6us = false;
 
-                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.AUTO;
+                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT;
                 EditingItem.Ipv4.Ipad = NetworkCommonUtil.ConvertIPv4StrToByte("192.168.1.2");
                 EditingItem.Ipv4.Sbnm = NetworkCommonUtil.ConvertIPv4StrToByte("255.255.255.0");
                 EditingItem.Ipv4.Gwad = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
                 EditingItem.Ipv4.Pdns = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
-                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
 
                 EditingItem.Ipv6.Ivms = false;
                 EditingItem.Ipv6.V6ad = "";
                 EditingItem.Ipv6.V6pf = 64;
                 EditingItem.Ipv6.V6gw = "";
                 EditingItem.Ipv6.V6pd = "";
-                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
             }
             NotifyPropertyChanged("EditingItem");
         }
@@ -399,23 +399,23 @@ namespace ENST.NwstSetting
         {
             if (EditingItem == null)
                 return;
-            if (EditingItem.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.EHERNET)
+            if (EditingItem.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER)
             {
                 EditingItem.V6us = false;
 
-                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.AUTO;
+                EditingItem.Ipv4.Ipat = NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT;
                 EditingItem.Ipv4.Ipad = NetworkCommonUtil.ConvertIPv4StrToByte("192.168.1.2");
                 EditingItem.Ipv4.Sbnm = NetworkCommonUtil.ConvertIPv4StrToByte("255.255.255.0");
                 EditingItem.Ipv4.Gwad = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
                 EditingItem.Ipv4.Pdns = NetworkCommonUtil.ConvertIPv4StrToByte("0.0.0.0");
-                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv4.Dnss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
 
                 EditingItem.Ipv6.Ivms = false;
                 EditingItem.Ipv6.V6ad = "";
                 EditingItem.Ipv6.V6pf = 64;
                 EditingItem.Ipv6.V6gw = "";
                 EditingItem.Ipv6.V6pd = "";
-                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NOUSE;
+                EditingItem.Ipv6._6dss = NIFParseWrap.NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE;
             }
             NotifyPropertyChanged("EditingItem");
         }

@@ -1,4 +1,3 @@
-using ENST.SCAN;
 namespace ENST.SettingDataSelect;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,5 +1,4 @@
 namespace ENST.SettingDataSelect;
-using DataFormat;
 
 /// <summary>
 /// SettingDataSelectMainView

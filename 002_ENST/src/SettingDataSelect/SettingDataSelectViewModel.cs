@@ -62,7 +62,7 @@ internal class SettingDataSelectViewModel : INotifyPropertyChanged
 
                     // Server name and secure mode are shown only in FTP client mode, where a mode
                     // container is assumed present; every other mode gets two empty lines.
-                    if (actsBox.Mode == NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_FTPCL)
+                    if (actsBox.Mode == NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_FTP)
                     {
                         content1  = Resources.Box_Label_Ftsn + ": " + actsBox.CurrentActsModeContainer!.Ftfs.Ftsn;
                         content2  = Resources.Box_Label_Ftpm + ": " + FtpMode.FtpsModeString(actsBox.CurrentActsModeContainer.Ftpm);
@@ -105,7 +105,7 @@ internal class SettingDataSelectViewModel : INotifyPropertyChanged
                 {
                     // Only station-mode wireless entries are skipped; access-point wireless
                     // entries stay in the list even under implicit FTPS.
-                    if ((isImplicitFtps) && (nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_TRANSMISSION_METHOD_WIRELESS))
+                    if ((isImplicitFtps) && (nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS))
                     {
                         continue;
                     }
@@ -115,14 +115,14 @@ internal class SettingDataSelectViewModel : INotifyPropertyChanged
 
                     var dataTitle = nwstBox.Nmme_ForDisp;
 
-                    if (nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_TRANSMISSION_METHOD_WIRED)
+                    if (nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER)
                     {
                         content1  = Resources.Box_Label_Ipat + ": " + NetworkIpSetting.ModeString(nwstBox.Ipv4.Ipat);
 
                         // Only the two static addressing modes show an address; any other
                         // addressing mode leaves the second line empty.
-                        if ((nwstBox.Ipv4.Ipat == NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_STATIC)
-                        ||  (nwstBox.Ipv4.Ipat == NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_STATIC_LOCAL))
+                        if ((nwstBox.Ipv4.Ipat == NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL)
+                        ||  (nwstBox.Ipv4.Ipat == NIFParseWrap.NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL))
                         {
                             content2  = Resources.Box_Label_Ipad + ": " + NetworkCommonUtil.ConvertIPv4ByteToStr(nwstBox.Ipv4.Ipad);
                         }
@@ -131,8 +131,8 @@ internal class SettingDataSelectViewModel : INotifyPropertyChanged
                             content2 = "";
                         }
                     }
-                    else if ((nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_TRANSMISSION_METHOD_WIRELESS   )
-                          || (nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_TRANSMISSION_METHOD_WIRELESS_AP) )
+                    else if ((nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS   )
+                          || (nwstBox.Nmtd == NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_WIRELESS_AP) )
                     {
                         content1  = Resources.Box_Label_SSID + ": " + nwstBox.Wset.SSID;
                         content2  = Resources.Box_Label_Ctyp + ": " + NetworkWirelessConnection.ModeString(nwstBox.Wset.Ctyp); ;

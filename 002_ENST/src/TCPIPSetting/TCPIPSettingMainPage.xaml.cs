@@ -1,5 +1,3 @@
-using ENST.TCPIPSetting.Wft;
-using ENST.TCPIPSetting.Wireless;
 using Microsoft.Maui.Controls;
 
 namespace ENST.TCPIPSetting

@@ -1,4 +1,4 @@
-using DotnetEdsNIFParse.NIFParseWrap;
+using static DotnetEdsNIFParse.NIFParseWrap;
 
 namespace ENST.TCPIPSetting;
 
@@ -34,8 +34,8 @@ public partial class TCPIPSettingMainView : ContentView
     {
         // IPv6 use is hidden only when a wireless-share connection type is set and the method is
         // not the wireless one. With no network settings being edited, the row stays visible.
-        if ((DataManager.Instance.EditingNwst == null || DataManager.Instance.EditingNwst.Nmtd != NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_WIRELESS)
-            && DataManager.Instance.EditingNwst != null && DataManager.Instance.EditingNwst.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.WIRELESS_CONNECTION_SHARE)
+        if ((DataManager.Instance.EditingNwst == null || DataManager.Instance.EditingNwst.Nmtd != NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS)
+            && DataManager.Instance.EditingNwst != null && DataManager.Instance.EditingNwst.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_SHARE)
         {
             Ipv6Use_Setting.IsVisible = false;
         }
@@ -66,7 +66,7 @@ public partial class TCPIPSettingMainView : ContentView
         }
         else
         {
-            await CommonMessageUtil.DisplayAlertDialog(Resources.COMMON_Msg_CannotSaveTitle, Resources.COMMON_Msg_CannotSaveMsg, Resources.COMMON_Button_OK);
+            await CommonMessageUtil.DisplayAlertDialog(ENST.Resources.COMMON_Msg_CannotSaveTitle, ENST.Resources.COMMON_Msg_CannotSaveMsg, ENST.Resources.COMMON_Button_OK);
         }
 
 
@@ -107,7 +107,7 @@ public partial class TCPIPSettingMainView : ContentView
 
             // Both full manual and auto-address-with-manual-DNS need the manual IPv4 address
             // fields, so either value shows them.
-            if (vm.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL_SETTING || vm.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_AUTO_ADRESS_MANUAL_DNS)
+            if (vm.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL || vm.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL)
             {
                 IPv4_IPSetting.IsVisible = true;
             }
@@ -132,7 +132,7 @@ public partial class TCPIPSettingMainView : ContentView
     {
         if (vm != null && vm.SelectedIPv4DNSChoice != null)
         {
-            if (vm.SelectedIPv4DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL_SETTING)
+            if (vm.SelectedIPv4DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL)
             {
                 IPv4DNSSetting.IsVisible = true;
             }
@@ -155,7 +155,7 @@ public partial class TCPIPSettingMainView : ContentView
             // Auto is detected by comparing the displayed name with the Auto resource string,
             // unlike the IPv4 handler, which compares the enum value. Any other name counts as
             // manual and shows the fields.
-            if (vm.SelectedIPv6AutoOrManualChoice.Name.Equals(Resources.COMMON_Picker_Choise_Auto))
+            if (vm.SelectedIPv6AutoOrManualChoice.Name.Equals(ENST.Resources.COMMON_Picker_Choise_Auto))
             {
                 IPv6_IPSetting.IsVisible = false;
             }
@@ -181,7 +181,7 @@ public partial class TCPIPSettingMainView : ContentView
     {
         if (vm != null && vm.SelectedIPv6DNSChoice != null)
         {
-            if (vm.SelectedIPv6DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL_SETTING)
+            if (vm.SelectedIPv6DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL)
             {
                 IPv6DNSSetting.IsVisible = true;
             }

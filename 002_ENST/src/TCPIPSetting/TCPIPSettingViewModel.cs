@@ -1,10 +1,6 @@
 using CommunityToolkit.Maui.Views;
-using ENST.PICKER;
-using ENST.POPUP;
 using ENST.SettingDataSelect;
 using System.Collections.Generic;
-using static ENST.SettingDataSelect.SettingDataSelectManager;
-using static ENST.SettingDataSelect.SettingDataSelectModel;
 using static DotnetEdsNIFParse.NIFParseWrap;
 
 using DotnetEdsNIFParse;
@@ -155,19 +151,19 @@ namespace ENST.TCPIPSetting
             NetworkIpSetting defaultSettingData = null;
             // Access point mode or a wireless-LAN-only transfer method offers DHCP auto (the
             // default) and semi-auto. Every other case offers manual (the default) and auto.
-            if (nwstEditingData.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_VALUE_CONNECTION_ACCESS_POINT || nwstEditingData.Nmtd == NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_WIRELESSLAN)
+            if (nwstEditingData.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL || nwstEditingData.Nmtd == NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS)
             {//以下のいずれかの場合 
                 //アクセスポイント モード が有効 →自動固定
                 //無線lanのみ有効である場合 →自動固定
-                defaultSettingData = new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_DHCP_AUTO);
+                defaultSettingData = new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_AUTO);
                 this.IPv4AutoOrManualChoiceList.Add(defaultSettingData);
-                this.IPv4AutoOrManualChoiceList.Add(new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_SEMIAUTO));//自動初期値手動可能
+                this.IPv4AutoOrManualChoiceList.Add(new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL));//自動初期値手動可能
             }
             else 
             {
-                defaultSettingData = new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_MANUAL);
+                defaultSettingData = new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL);
                 this.IPv4AutoOrManualChoiceList.Add(defaultSettingData);
-                this.IPv4AutoOrManualChoiceList.Add(new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_AUTO));//手動初期値自動可能
+                this.IPv4AutoOrManualChoiceList.Add(new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT));//手動初期値自動可能
             }                           
 
             bool isSelected = false;
@@ -263,7 +259,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -315,7 +311,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -371,7 +367,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -385,7 +381,7 @@ namespace ENST.TCPIPSetting
         {
             // When IPv4 mode is AUTO or SEMIAUTO, the DHCP-auto DNS option is left out. For MANUAL
             // or DHCP_AUTO, it is offered.
-            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_AUTO|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_SEMIAUTO)//手動の場合
+            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL)//手動の場合
             {
                 //手動回線は自動取得項目を非表示
                 InitIpv4DnsPicker(false);
@@ -426,11 +422,11 @@ namespace ENST.TCPIPSetting
             {
                 // Display order is DHCP auto (only when enabled), then specify address, then not
                 // used. Index 0 in InitIpv4DnsSetting depends on this order.
-                IPv4DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_DHCP_AUTO));//3 自動取得選択
+                IPv4DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_AUTO));//3 自動取得選択
 
             }
-            IPv4DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_SPECIFY_ADDRESS));//2手動で設定
-            IPv4DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_NONEUSED));//1使用しない
+            IPv4DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL));//2手動で設定
+            IPv4DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE));//1使用しない
             NotifyPropertyChanged(nameof(IPv4DNSChoiceList));
         }
         
@@ -508,7 +504,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -527,9 +523,9 @@ namespace ENST.TCPIPSetting
            
             // IPv6 auto/manual has no enum value. Items are told apart only by their localized
             // display names, so the two resource strings must differ.
-            CommonPickerListName defaultSettingData = new CommonPickerListName(Resources.Resources.COMMON_Picker_Choise_Auto);
+            CommonPickerListName defaultSettingData = new CommonPickerListName(ENST.Resources.COMMON_Picker_Choise_Auto);
             this.IPv6AutoOrManualChoiceList.Add(defaultSettingData);
-            this.IPv6AutoOrManualChoiceList.Add(new CommonPickerListName(Resources.Resources.COMMON_Picker_Choise_Manual));//自動初期値手動可能
+            this.IPv6AutoOrManualChoiceList.Add(new CommonPickerListName(ENST.Resources.COMMON_Picker_Choise_Manual));//自動初期値手動可能
 
             bool isSelected = false;
             if (nwstEditingData != null)
@@ -538,8 +534,8 @@ namespace ENST.TCPIPSetting
                 bool isManual = nwstEditingData.Ipv6.Ivms;
                 foreach (CommonPickerListName item in this.IPv6AutoOrManualChoiceList)
                 {
-                    if ((isManual && item.Name.Equals(Resources.Resources.COMMON_Picker_Choise_Manual)) ||
-                        (!isManual && item.Name.Equals(Resources.Resources.COMMON_Picker_Choise_Auto)))
+                    if ((isManual && item.Name.Equals(ENST.Resources.COMMON_Picker_Choise_Manual)) ||
+                        (!isManual && item.Name.Equals(ENST.Resources.COMMON_Picker_Choise_Auto)))
                     {
                         this.SelectedIPv6AutoOrManualChoice = item;
                         isSelected = true;
@@ -571,7 +567,7 @@ namespace ENST.TCPIPSetting
                 {
                     _selectedIPv6AutoOrManualChoice = value;
                     // Any name other than the manual resource string counts as auto.
-                    if(value.Name.Equals( Resources.Resources.COMMON_Picker_Choise_Manual))
+                    if(value.Name.Equals( ENST.Resources.COMMON_Picker_Choise_Manual))
                     {
                         nwstEditingData.Ipv6.Ivms = true;
                     }
@@ -632,7 +628,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -687,7 +683,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -739,7 +735,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -753,7 +749,7 @@ namespace ENST.TCPIPSetting
         {
             // In manual IPv6 mode, the DHCP-auto DNS option is left out. In auto mode, it is
             // listed first.
-            if (this.SelectedIPv6AutoOrManualChoice.Name.Equals(Resources.Resources.COMMON_Picker_Choise_Manual))//手動の場合
+            if (this.SelectedIPv6AutoOrManualChoice.Name.Equals(ENST.Resources.COMMON_Picker_Choise_Manual))//手動の場合
             {
                 //手動回線は自動取得項目を非表示
                 InitIpv6DnsPicker(false);
@@ -791,11 +787,11 @@ namespace ENST.TCPIPSetting
             IPv6DNSChoiceList = new List<NetworkDnsSetting>();
             if (isAutoEnable)
             {
-                IPv6DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_DHCP_AUTO));//3 自動取得選択
+                IPv6DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_AUTO));//3 自動取得選択
 
             }
-            IPv6DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_SPECIFY_ADDRESS));//2手動で設定
-            IPv6DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_NONEUSED));//1使用しない
+            IPv6DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL));//2手動で設定
+            IPv6DNSChoiceList.Add(new NetworkDnsSetting(NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_NO_USE));//1使用しない
             NotifyPropertyChanged(nameof(IPv6DNSChoiceList));
         }
         /// <summary>
@@ -870,7 +866,7 @@ namespace ENST.TCPIPSetting
                 }
                 else
                 {
-                    return Resources.Resources.COMMON_Msg_Invalid_Input;
+                    return ENST.Resources.COMMON_Msg_Invalid_Input;
                 }
 
             }
@@ -915,7 +911,7 @@ namespace ENST.TCPIPSetting
 
             // Address, mask and gateway block the result only in AUTO or SEMIAUTO mode. In MANUAL
             // or DHCP_AUTO mode, their flags are not consulted.
-            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_AUTO|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_VALUE_ADDRESSING_SEMIAUTO)
+            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL)
             {
                 if (!isValidIpv4Adr || !isValidIpv4Sbnm || !isValidIpv4Gwad)
                 {
@@ -923,7 +919,7 @@ namespace ENST.TCPIPSetting
                 }
             }
             // The IPv4 DNS address matters only when "specify address" is selected.
-            if (this.SelectedIPv4DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_SPECIFY_ADDRESS)
+            if (this.SelectedIPv4DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL)
             {
                 if (!isValidIpv4Pdns)
                 {
@@ -938,7 +934,7 @@ namespace ENST.TCPIPSetting
             {
                 // Address, prefix and gateway are required only in manual IPv6 mode. The DNS
                 // server is required only when "specify address" is selected.
-                if (SelectedIPv6AutoOrManualChoice.Name.Equals(Resources.Resources.COMMON_Picker_Choise_Manual))
+                if (SelectedIPv6AutoOrManualChoice.Name.Equals(ENST.Resources.COMMON_Picker_Choise_Manual))
                 {
                     if (!isValidIpv6V6ad || !isValidIpv6V6pf || !isValidIpv6V6gw)
                     {
@@ -946,7 +942,7 @@ namespace ENST.TCPIPSetting
                     }
                 }
 
-                if (this.SelectedIPv6DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_IP_VALUE_ADDRESSING_SPECIFY_ADDRESS)
+                if (this.SelectedIPv6DNSChoice.Value == NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL)
                 {
                     if (!isValidIpv6V6pd)
                     {

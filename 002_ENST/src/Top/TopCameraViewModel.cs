@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using DotnetEdsNIFParse.NIFParseWrap;
+using static DotnetEdsNIFParse.NIFParseWrap;
 
 namespace ENST.Top
 {
@@ -217,7 +217,7 @@ namespace ENST.Top
                 // setting using WIRELESS_LAN_BII. Every other combination passes once data exists
                 // and a named camera is selected.
                 if (_SelectedCamera != null && CameraManager.Instance.isNotSupportBuiltInWiFiCamera(_SelectedCamera.ModelID)
-                    && (DataManager.Instance.SettingDataStore.SelectedData.NifData.Data.Nset.Smtd == NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_WIRELESS_LAN_BII))
+                    && (DataManager.Instance.SettingDataStore.SelectedData.NifData.Data.Nset.Smtd == NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS))
                 {
                     return false;
                 }

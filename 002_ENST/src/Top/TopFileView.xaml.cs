@@ -1,7 +1,5 @@
 using CommunityToolkit.Maui.Views;
-using NESDK_MAUI;
 using System.Text.Json;
-using static NESDK_MAUI.NiFUnit;
 
 namespace ENST.Top;
 
@@ -37,16 +35,16 @@ public partial class TopFileView : ContentView
         {
             case ENSTError.ERROR_CODE.ENST_ERROR_OK:
                 await CommonMessageUtil.DisplayAlertDialog(
-                    Resources.TopFile_Button_Open_NWST_File,
-                    Resources.COMMON_Msg_Success,
-                    Resources.COMMON_Button_OK);
+                    ENST.Resources.TopFile_Button_Open_NWST_File,
+                    ENST.Resources.COMMON_Msg_Success,
+                    ENST.Resources.COMMON_Button_OK);
                 break;
 
             case ENSTError.ERROR_CODE.ENST_ERROR_FILE_ALREADY_EXIST_SAME_DATA:
                 await CommonMessageUtil.DisplayAlertDialog(
-                    Resources.TopFile_Button_Open_NWST_File,
-                    Resources.TopFile_Msg_AlreadyRegisterd,
-                    Resources.COMMON_Button_OK);
+                    ENST.Resources.TopFile_Button_Open_NWST_File,
+                    ENST.Resources.TopFile_Msg_AlreadyRegisterd,
+                    ENST.Resources.COMMON_Button_OK);
                 break;
 
             // The user closed the file picker; no dialog is shown.
@@ -55,9 +53,9 @@ public partial class TopFileView : ContentView
 
             default:
                 await CommonMessageUtil.DisplayAlertDialog(
-                    Resources.TopFile_Button_Open_NWST_File,
-                    Resources.TopFile_Msg_ReadFileErr,
-                    Resources.COMMON_Button_OK);
+                    ENST.Resources.TopFile_Button_Open_NWST_File,
+                    ENST.Resources.TopFile_Msg_ReadFileErr,
+                    ENST.Resources.COMMON_Button_OK);
                 break;
         }
     }
@@ -72,18 +70,18 @@ public partial class TopFileView : ContentView
         if (dataIsNull)
         {
             await CommonMessageUtil.DisplayAlertDialog(
-                Resources.TopFile_Button_Save_NWST_File,
-                Resources.TopFile_Msg_FileWriteError,
-                Resources.COMMON_Button_OK);
+                ENST.Resources.TopFile_Button_Save_NWST_File,
+                ENST.Resources.TopFile_Msg_FileWriteError,
+                ENST.Resources.COMMON_Button_OK);
             return;
         }
 
         if (isShowAlertMsg)
         {
             await CommonMessageUtil.DisplayAlertDialog(
-                Resources.TopFile_Button_Save_NWST_File,
-                Resources.FileManager_Seve_NameLength_Alert,
-                Resources.COMMON_Button_OK);
+                ENST.Resources.TopFile_Button_Save_NWST_File,
+                ENST.Resources.FileManager_Seve_NameLength_Alert,
+                ENST.Resources.COMMON_Button_OK);
             // Cleared only after the notice is dismissed, so later saves skip it.
             isShowAlertMsg = false;
         }
@@ -99,25 +97,25 @@ public partial class TopFileView : ContentView
 
             case ENSTError.ERROR_CODE.ENST_ERROR_OK:
                 await CommonMessageUtil.DisplayAlertDialog(
-                    Resources.TopFile_Button_Save_NWST_File,
-                    Resources.COMMON_Msg_Success,
-                    Resources.COMMON_Button_OK);
+                    ENST.Resources.TopFile_Button_Save_NWST_File,
+                    ENST.Resources.COMMON_Msg_Success,
+                    ENST.Resources.COMMON_Button_OK);
                 break;
 
             // Permission failures get their own message; every other failure shares the generic
             // write error.
             case ENSTError.ERROR_CODE.ENST_ERROR_FILE_PERMISSION_ERROR:
                 await CommonMessageUtil.DisplayAlertDialog(
-                    Resources.TopFile_Button_Save_NWST_File,
-                    Resources.TopFile_Msg_FileWriteError_Permission,
-                    Resources.COMMON_Button_OK);
+                    ENST.Resources.TopFile_Button_Save_NWST_File,
+                    ENST.Resources.TopFile_Msg_FileWriteError_Permission,
+                    ENST.Resources.COMMON_Button_OK);
                 break;
 
             default:
                 await CommonMessageUtil.DisplayAlertDialog(
-                    Resources.TopFile_Button_Save_NWST_File,
-                    Resources.TopFile_Msg_FileWriteError,
-                    Resources.COMMON_Button_OK);
+                    ENST.Resources.TopFile_Button_Save_NWST_File,
+                    ENST.Resources.TopFile_Msg_FileWriteError,
+                    ENST.Resources.COMMON_Button_OK);
                 break;
         }
 

@@ -1,4 +1,3 @@
-using NESDK_MAUI;
 using System.Text.Json;
 
 namespace ENST.Top;
@@ -29,9 +28,9 @@ public partial class TopMainPage : ContentPage
         {
             case ENSTError.ERROR_CODE.ENST_ERROR_APP_REQUIRE_UPDATE:
                 await CommonMessageUtil.DisplayAlertDialog(
-                Resources.App_Msg_NewFormatDataFound,
-                Resources.App_Msg_ExitApp,
-                Resources.COMMON_Button_OK
+                ENST.Resources.App_Msg_NewFormatDataFound,
+                ENST.Resources.App_Msg_ExitApp,
+                ENST.Resources.COMMON_Button_OK
                 );
                 // Asks the main window to close after the user acknowledges; the error code is
                 // left as is.
@@ -39,8 +38,8 @@ public partial class TopMainPage : ContentPage
                 break;
             case ENSTError.ERROR_CODE.ENST_ERROR_APP_REQUIRE_CHANGE_MOVIEMODE:
                 await CommonMessageUtil.DisplayAlertDialog(
-                Resources.COMMON_Msg_Error_NotSupportedVideoMode,string.Empty,
-                Resources.COMMON_Button_OK
+                ENST.Resources.COMMON_Msg_Error_NotSupportedVideoMode,string.Empty,
+                ENST.Resources.COMMON_Button_OK
                 );
                 // Reset so this warning is not shown again the next time the page appears.
                 DataManager.Instance.initializeDataError.ErrorCode = ENSTError.ERROR_CODE.ENST_ERROR_OK;

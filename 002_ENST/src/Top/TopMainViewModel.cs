@@ -1,4 +1,3 @@
-using ENST.TCPIPSetting.Wireless;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

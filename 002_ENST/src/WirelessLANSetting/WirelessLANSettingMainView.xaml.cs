@@ -28,7 +28,7 @@ public partial class WirelessLANSettingMainView : ContentView
 
     private void InitializeFormVisible()
     {
-        if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_AP)
+        if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_INFRASTRUCTURE)
         {
             SSID_Form.IsVisible = true;
             Channel_Form.IsVisible = false;
@@ -43,7 +43,7 @@ public partial class WirelessLANSettingMainView : ContentView
             OnChangeAuth(null, null);
             return;
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_STATIONLESS)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL)
         {
             SSID_Form.IsVisible = true;
             SSID_Button_Search.IsVisible = false;
@@ -57,7 +57,7 @@ public partial class WirelessLANSettingMainView : ContentView
             OnChangeEncryption(null, null);
             return;
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CLIENT)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_AUTO)
         {
             SSID_Form.IsVisible = true;
             SSID_Button_Search.IsVisible = false;
@@ -198,14 +198,14 @@ public partial class WirelessLANSettingMainView : ContentView
         // leaves behind.
         wirelessLanSettingViewModel.SetEncryption();
 
-        if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_OPEN)
+        if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_OPEN)
         {
             Encryption_Form.IsVisible = true;
             OnChangeEncryption(null, null);
             KeyIndex_Form.IsVisible = false;
             OnChangeEncryption(sender, e);
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_SHARED)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_SHARED)
         {
             Encryption_Form.IsVisible = false;
             OnChangeEncryption(null, null);
@@ -226,7 +226,7 @@ public partial class WirelessLANSettingMainView : ContentView
                 Pass_Entry.Style = Microsoft.Maui.Controls.Application.Current.Resources["entryPassword26Win"] as Style; ;
             }
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_WPA64)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA_WPA2_PSK)
         {
             Encryption_Form.IsVisible = false;
             OnChangeEncryption(null, null);
@@ -245,28 +245,28 @@ public partial class WirelessLANSettingMainView : ContentView
                 Pass_Entry.Style = Microsoft.Maui.Controls.Application.Current.Resources["entryPassword64Win"] as Style; ;
             }
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_WPA)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA)
         {
             Encryption_Form.IsVisible = false;
             OnChangeEncryption(null, null);
             KeyIndex_Form.IsVisible = false;
             Pass_Form.IsVisible = false;
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_IEEE802_1X)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WPA_WPA2_EAP)
         {
             Encryption_Form.IsVisible = false;
             OnChangeEncryption(null, null);
             KeyIndex_Form.IsVisible = false;
             Pass_Form.IsVisible = false;
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_WAPI)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_WAPI)
         {
             Encryption_Form.IsVisible = false;
             OnChangeEncryption(null, null);
             KeyIndex_Form.IsVisible = false;
             Pass_Form.IsVisible = false;
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_GUEST)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_GUEST)
         {
             Encryption_Form.IsVisible = false;
             OnChangeEncryption(null, null);
@@ -285,12 +285,12 @@ public partial class WirelessLANSettingMainView : ContentView
             return;
         }
 
-        if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_AP)
+        if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_INFRASTRUCTURE)
         {
             // In AP mode the key index and password appear only for open authentication combined
             // with WEP. Every other combination hides both.
-            if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_WIRELESS_AUTH_OPEN && 
-                wirelessLanSettingViewModel.EditingItem.Wset.Wnab.Crtp == NETWORK_ENCRYPTION_N.NETWORK_WIRELESS_ENC_WEP)
+            if (wirelessLanSettingViewModel.EditingItem.Wset.Wnau == NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_OPEN && 
+                wirelessLanSettingViewModel.EditingItem.Wset.Wnab.Crtp == NETWORK_ENCRYPTION_N.NETWORK_ENCRYPTION_WEP)
             {
                 KeyIndex_Form.IsVisible = true;
                 Pass_Form.IsVisible = true;
@@ -313,12 +313,12 @@ public partial class WirelessLANSettingMainView : ContentView
                 Pass_Form.IsVisible = false;
             }
         }
-        else if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_STATIONLESS)
+        else if (wirelessLanSettingViewModel.EditingItem.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL)
         {
             // Stationless mode reads the encryption from the picker selection rather than from
             // EditingItem. Only AES shows the password, and it uses the single entryPassword8
             // style on every platform.
-            if (wirelessLanSettingViewModel.SelectedWirelessEncryptionChoice.Value == NETWORK_ENCRYPTION_N.NETWORK_WIRELESS_ENC_AES)
+            if (wirelessLanSettingViewModel.SelectedWirelessEncryptionChoice.Value == NETWORK_ENCRYPTION_N.NETWORK_ENCRYPTION_AES)
             {
                 Pass_Form.IsVisible = true;
                 Pass_Entry.Style = Microsoft.Maui.Controls.Application.Current.Resources["entryPassword8"] as Style ;
@@ -367,7 +367,7 @@ public partial class WirelessLANSettingMainView : ContentView
         else
         {
             Encryption_Form.IsVisible = true;
-            if (wirelessLanSettingViewModel.EditingItem.Wset.Wnab.Crtp == NETWORK_ENCRYPTION_N.NETWORK_WIRELESS_ENC_AES)
+            if (wirelessLanSettingViewModel.EditingItem.Wset.Wnab.Crtp == NETWORK_ENCRYPTION_N.NETWORK_ENCRYPTION_AES)
             {
                 Pass_Form.IsVisible = true;
             }
