@@ -22,6 +22,7 @@ namespace Stubs
             window.Handler = handler;
             window.Created();
             window.Activated();
+            Console.WriteLine("[host] window up: " + ((window.Content as NavigationPage)?.CurrentPage ?? window.Content)?.GetType().FullName);
         }
 
         private static void Attach(IView view, IMauiContext context)
