@@ -1,0 +1,91 @@
+using System.Reflection;
+using ENST;
+using Stubs;
+
+namespace ENST.Tests;
+
+/// <summary>
+/// Tests that start the program share one process-wide app state, so they run one at a time.
+/// </summary>
+[CollectionDefinition("App", DisableParallelization = true)]
+public class AppCollection
+{
+}
+
+/// <summary>
+/// Starts the program as Program.Main joins it (UIApplication.Main -> AppDelegate -> App) on the
+/// host stand-in, with its own user data folder, and stops it (WillTerminate -> App.TerminateApp).
+/// </summary>
+public sealed class AppSession : IDisposable
+{
+    public string DataDir { get; }
+
+    private AppSession(string dataDir)
+    {
+        DataDir = dataDir;
+    }
+
+    public static AppSession Start(string dataDir = null)
+    {
+        dataDir ??= Directory.CreateTempSubdirectory("enst-test-").FullName;
+        Environment.SetEnvironmentVariable("ENST_DATA_DIR", dataDir);
+        // A new run of the program starts with empty stores, as a new process would.
+        DataManager.Instance = (DataManager)Activator.CreateInstance(typeof(DataManager), nonPublic: true);
+        Host.Start(typeof(AppDelegate));
+        return new AppSession(dataDir);
+    }
+
+    public static NavigationPage Navigation => (NavigationPage)Application.Current.Windows[0].Page;
+
+    public static Page CurrentPage => Navigation.CurrentPage;
+
+    /// <summary>Runs work on the app's main thread.</summary>
+    public static Task Run(Action work) => Host.InvokeAsync(work);
+
+    public static Task<T> Run<T>(Func<T> work) => Host.InvokeAsync(work);
+
+    /// <summary>Presses a button (found by name under root) through its own Clicked handlers.</summary>
+    public static Task Press(Element root, string buttonName) => Host.InvokeAsync(() => root.FindByName<Button>(buttonName).SendClicked());
+
+    /// <summary>Waits until a dialog other than the already-running alert is open and returns the newest.</summary>
+    public static async Task<HostDialog> Dialog()
+    {
+        for (int i = 0; i < 400; i++)
+        {
+            HostDialog dialog = HostDialogs.Open.LastOrDefault(d => d.IsOpen && d.Kind != HostDialogKind.AlertView);
+            if (dialog != null)
+            {
+                return dialog;
+            }
+            await Task.Delay(50);
+        }
+        throw new TimeoutException("no dialog opened");
+    }
+
+    /// <summary>Waits until the condition holds on the main thread.</summary>
+    public static async Task Until(Func<bool> condition)
+    {
+        for (int i = 0; i < 200; i++)
+        {
+            if (await Host.InvokeAsync(condition))
+            {
+                return;
+            }
+            await Task.Delay(50);
+        }
+        throw new TimeoutException("condition not reached");
+    }
+
+    public static T Find<T>(Element root, string name) where T : Element => root.FindByName<T>(name);
+
+    public void Dispose()
+    {
+        // The already-running alert (the test host shares its process name with other dotnet
+        // processes) is answered only by its button, which would end the process: leave it open.
+        foreach (HostDialog dialog in HostDialogs.Open.Where(d => d.Kind != HostDialogKind.AlertView).ToList())
+        {
+            dialog.Cancel();
+        }
+        Host.Stop();
+    }
+}
