@@ -231,9 +231,17 @@ namespace Stubs
             }
         }
 
-        /// <summary>A line typed on standard input answers the current dialog; an empty line cancels it.</summary>
+        /// <summary>
+        /// A line typed on standard input answers the current dialog; an empty line cancels it.
+        /// A line "@Name" clicks the button named Name on the page on screen, as a user would.
+        /// </summary>
         internal static void ConsoleLine(string line)
         {
+            if (line.StartsWith('@'))
+            {
+                Host.InvokeAsync(() => Console.WriteLine(ClickNamedButton(line.Substring(1)) ? "[host] clicked " + line.Substring(1) : "[host] no button " + line.Substring(1)));
+                return;
+            }
             HostDialog dialog = Current;
             if (dialog == null)
             {
@@ -248,6 +256,32 @@ namespace Stubs
             {
                 Console.WriteLine("[dialog] " + e.Message);
             }
+        }
+
+        private static bool ClickNamedButton(string name)
+        {
+            Page page = Application.Current?.Windows.FirstOrDefault()?.Page;
+            page = (page as NavigationPage)?.CurrentPage ?? page;
+            var pending = new Stack<Element>();
+            pending.Push(page);
+            while (pending.Count > 0)
+            {
+                Element element = pending.Pop();
+                if (element == null)
+                {
+                    continue;
+                }
+                if (Microsoft.Maui.Controls.Internals.NameScope.GetNameScope(element)?.FindByName(name) is Button button && button.IsEnabled)
+                {
+                    button.SendClicked();
+                    return true;
+                }
+                foreach (Element child in ((IElementController)element).LogicalChildren)
+                {
+                    pending.Push(child);
+                }
+            }
+            return false;
         }
 
         private static void Answer(HostDialog dialog, string answer)
