@@ -44,8 +44,16 @@ public sealed class AppSession : IDisposable
 
     public static Task<T> Run<T>(Func<T> work) => Host.InvokeAsync(work);
 
-    /// <summary>Presses a button (found by name under root) through its own Clicked handlers.</summary>
-    public static Task Press(Element root, string buttonName) => Host.InvokeAsync(() => root.FindByName<Button>(buttonName).SendClicked());
+    /// <summary>
+    /// Presses a button (found by name under root) through its own Clicked handlers, once it can
+    /// be pressed (a page is disabled while a popup is open).
+    /// </summary>
+    public static async Task Press(Element root, string buttonName)
+    {
+        Button button = await Run(() => Find<Button>(root, buttonName));
+        await Until(() => button.IsEnabled);
+        await Host.InvokeAsync(() => button.SendClicked());
+    }
 
     /// <summary>Waits until a dialog other than the already-running alert is open and returns the newest.</summary>
     public static async Task<HostDialog> Dialog()
@@ -76,7 +84,26 @@ public sealed class AppSession : IDisposable
         throw new TimeoutException("condition not reached");
     }
 
-    public static T Find<T>(Element root, string name) where T : Element => root.FindByName<T>(name);
+    /// <summary>
+    /// The element named name under root, looking into the name scopes of nested views too.
+    /// </summary>
+    public static T Find<T>(Element root, string name) where T : Element
+    {
+        var pending = new Stack<Element>(new[] { root });
+        while (pending.Count > 0)
+        {
+            Element element = pending.Pop();
+            if (Microsoft.Maui.Controls.Internals.NameScope.GetNameScope(element)?.FindByName(name) is T found)
+            {
+                return found;
+            }
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+            {
+                pending.Push(child);
+            }
+        }
+        return root.FindByName<T>(name);
+    }
 
     public void Dispose()
     {
