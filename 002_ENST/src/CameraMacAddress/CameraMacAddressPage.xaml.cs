@@ -17,6 +17,7 @@ public partial class CameraMacAddressPage : ContentPage
         InitializeComponent();
 
         CameraMacAddressView.vm = inViewModel;
+        inViewModel.getMacAddress();
     }
 
     protected override void OnAppearing()
