@@ -233,10 +233,16 @@ namespace Stubs
 
         /// <summary>
         /// A line typed on standard input answers the current dialog; an empty line cancels it.
-        /// A line "@Name" clicks the button named Name on the page on screen, as a user would.
+        /// A line "@Name" clicks the button named Name on the page on screen, as a user would, and
+        /// a line "?" prints what the page on screen shows.
         /// </summary>
         internal static void ConsoleLine(string line)
         {
+            if (line == "?")
+            {
+                Host.InvokeAsync(() => Console.WriteLine(ScreenText()));
+                return;
+            }
             if (line.StartsWith('@'))
             {
                 Host.InvokeAsync(() => Console.WriteLine(ClickNamedButton(line.Substring(1)) ? "[host] clicked " + line.Substring(1) : "[host] no button " + line.Substring(1)));
@@ -258,30 +264,71 @@ namespace Stubs
             }
         }
 
-        private static bool ClickNamedButton(string name)
+        /// <summary>The elements of the page on screen, in order.</summary>
+        private static List<Element> ScreenElements()
         {
             Page page = Application.Current?.Windows.FirstOrDefault()?.Page;
             page = (page as NavigationPage)?.CurrentPage ?? page;
+            var elements = new List<Element>();
             var pending = new Stack<Element>();
             pending.Push(page);
             while (pending.Count > 0)
             {
                 Element element = pending.Pop();
-                if (element == null)
+                if (element == null || (element is VisualElement visual && !visual.IsVisible))
                 {
                     continue;
                 }
+                elements.Add(element);
+                foreach (Element child in ((IElementController)element).LogicalChildren.Reverse())
+                {
+                    pending.Push(child);
+                }
+            }
+            return elements;
+        }
+
+        private static bool ClickNamedButton(string name)
+        {
+            foreach (Element element in ScreenElements())
+            {
                 if (Microsoft.Maui.Controls.Internals.NameScope.GetNameScope(element)?.FindByName(name) is Button button && button.IsEnabled)
                 {
                     button.SendClicked();
                     return true;
                 }
-                foreach (Element child in ((IElementController)element).LogicalChildren)
-                {
-                    pending.Push(child);
-                }
             }
             return false;
+        }
+
+        /// <summary>What a user would read on the page on screen: labels, buttons, list rows and picks.</summary>
+        private static string ScreenText()
+        {
+            var lines = new List<string> { "[screen] " + ScreenElements().FirstOrDefault()?.GetType().FullName };
+            foreach (Element element in ScreenElements())
+            {
+                switch (element)
+                {
+                    case Label label when !string.IsNullOrEmpty(label.Text):
+                        lines.Add("  " + label.Text.Replace("\n", " | "));
+                        break;
+                    case Button button:
+                        lines.Add("  [" + button.Text + "]" + (button.IsEnabled ? "" : " (off)"));
+                        break;
+                    case Picker picker:
+                        lines.Add("  <" + (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "") + ">");
+                        break;
+                    case ListView list when list.ItemsSource != null:
+                        foreach (object item in list.ItemsSource)
+                        {
+                            var cell = (TextCell)list.ItemTemplate.CreateContent();
+                            cell.BindingContext = item;
+                            lines.Add("  - " + cell.Text + (item == list.SelectedItem ? " (selected)" : ""));
+                        }
+                        break;
+                }
+            }
+            return string.Join("\n", lines);
         }
 
         private static void Answer(HostDialog dialog, string answer)
