@@ -33,7 +33,7 @@ public partial class NetworkSettingWizardMainView : ContentView
             case 1:
                 vm.CreateNewActsSetting();
                 // Set before the push so that a later Back or Exit knows this Acts was created in
-                // this wizard. It is set even if the user then cancels on the edit page.
+                // this wizard. A cancel on the edit page clears it again.
                 isCreateActsSetting = true;
 
                 PageManager.Instance.NextPage = PageManager.PAGE_TYPE.PAGE_ACTS; // 遷移先WizardページをACTSに変更する
@@ -81,6 +81,9 @@ public partial class NetworkSettingWizardMainView : ContentView
                 // キャンセルの場合
                 if (PageManager.Instance.IsActsSettingCancel)
                 {
+                    // The edit page has removed the new Acts itself; a later Back or Exit must not
+                    // remove the one picked from the list instead.
+                    isCreateActsSetting = false;
                     vm.StepNum = 1; // 保留中のActsのキャンセルなのでなにもしない
                 }
                 else // 作成・保存の場合
