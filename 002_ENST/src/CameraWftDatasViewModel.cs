@@ -369,9 +369,10 @@ namespace ENST
         }
 
         /// <summary>
-        /// The slot's bytes become a new setting in the local store, added at the front and
-        /// selected (an equal setting already there is selected instead). As with Write, the
-        /// callback's error counts only if the callback ran before return.
+        /// The slot's bytes become a new setting in the local store: the current selection is
+        /// cleared, and the new setting is added at the front and selected (an equal setting
+        /// already there is selected instead). As with Write, the callback's error counts only if
+        /// the callback ran before return.
         /// </summary>
         private ErrorWftDataAction Read(int inIndex )
         {
@@ -395,6 +396,7 @@ namespace ENST
                 setData.Init();
                 setData.Binary = data;
                 setData.init_ID();
+                ds.UnSelect();
                 ds.Select(setData);
             });
             return error;
