@@ -120,6 +120,9 @@ public partial class TCPIPSettingMainView : ContentView
             if (!onInitializing)
             {
                 vm.InitIpv4DnsSetting();
+                // The DNS picker may keep its index while its item changes, which raises no
+                // SelectedIndexChanged, so the DNS section is updated here.
+                OnChangeIPv4DNSChoice(null, null);
             }
         }
     }
@@ -168,6 +171,7 @@ public partial class TCPIPSettingMainView : ContentView
             if(!onInitializing)
             {
                 vm.InitIpv6DnsSetting();
+                OnChangeIPv6DNSChoice(null, null);
             }
         }
     }

@@ -379,9 +379,12 @@ namespace ENST.TCPIPSetting
         /// </summary>
         public void InitIpv4DnsSetting()
         {
-            // When IPv4 mode is AUTO or SEMIAUTO, the DHCP-auto DNS option is left out. For MANUAL
-            // or DHCP_AUTO, it is offered.
-            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL)//手動の場合
+            // With a manual address (MANUAL, or DHCP_SERVER_MANUAL in access-point mode) the
+            // DHCP-auto DNS option is left out. Otherwise it is offered.
+            // The stored choice is read first: a bound picker pushes an item of the new list into
+            // SelectedIPv4DNSChoice as soon as the list is replaced.
+            NETWORK_DNS_SETTING_N dnss = nwstEditingData.Ipv4.Dnss;
+            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL)//手動の場合
             {
                 //手動回線は自動取得項目を非表示
                 InitIpv4DnsPicker(false);
@@ -397,7 +400,7 @@ namespace ENST.TCPIPSetting
             {
                 foreach (NetworkDnsSetting item in this.IPv4DNSChoiceList)
                 {
-                    if (item.Value == nwstEditingData.Ipv4.Dnss)
+                    if (item.Value == dnss)
                     {
                         this.SelectedIPv4DNSChoice = item;
                         isSelected = true;
@@ -748,7 +751,8 @@ namespace ENST.TCPIPSetting
         public void InitIpv6DnsSetting()
         {
             // In manual IPv6 mode, the DHCP-auto DNS option is left out. In auto mode, it is
-            // listed first.
+            // listed first. The stored choice is read first, as for IPv4.
+            NETWORK_DNS_SETTING_N dnss = nwstEditingData.Ipv6._6dss;
             if (this.SelectedIPv6AutoOrManualChoice.Name.Equals(ENST.Resources.COMMON_Picker_Choise_Manual))//手動の場合
             {
                 //手動回線は自動取得項目を非表示
@@ -765,7 +769,7 @@ namespace ENST.TCPIPSetting
             {
                 foreach (NetworkDnsSetting item in this.IPv6DNSChoiceList)
                 {
-                    if (item.Value == nwstEditingData.Ipv6._6dss)
+                    if (item.Value == dnss)
                     {
                         this.SelectedIPv6DNSChoice = item;
                         isSelected = true;
@@ -909,9 +913,9 @@ namespace ENST.TCPIPSetting
             }
 
 
-            // Address, mask and gateway block the result only in AUTO or SEMIAUTO mode. In MANUAL
-            // or DHCP_AUTO mode, their flags are not consulted.
-            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL)
+            // Address, mask and gateway block the result only with a manual address (MANUAL or
+            // DHCP_SERVER_MANUAL), the modes that show them. Otherwise their flags are not consulted.
+            if (this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL|| this.SelectedIPv4AutoOrManualChoice.Value == NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL)
             {
                 if (!isValidIpv4Adr || !isValidIpv4Sbnm || !isValidIpv4Gwad)
                 {
