@@ -444,6 +444,7 @@ namespace ENST
             {
                 // The lengths are equal only if every character encodes to one byte in Shift-JIS.
                 // If the encoding cannot be obtained, the exception path returns true.
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                 if (Encoding.GetEncoding("Shift-JIS").GetBytes(inStr).Length == inStr.Length)
                 {
                     return true;
