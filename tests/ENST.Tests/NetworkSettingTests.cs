@@ -113,6 +113,27 @@ public class NetworkSettingTests
     }
 
     [Fact]
+    public async Task AProfileIsEditedFromTheNetworkSettingPage()
+    {
+        using var app = AppSession.Start();
+        var data = NetworkPage.Setting();
+        var page = await NetworkPage.Open(data);
+        var profiles = await AppSession.Run(() => page.FindByName<NetworkSettingNwstSettingView>("NetworkSettingNwstSettingView"));
+
+        await AppSession.Press(profiles, "EditNwst_Button");
+        var editor = await NetworkPage.Shown<NwstSetting.NwstSettingMainPage>();
+        var view = await AppSession.Run(() => (Element)((Layout)editor.Content).Children[0]);
+        await NetworkPage.Type(view, "NwstName_Entry", "W2");
+        await AppSession.Press(view, "SaveButton");
+        await NetworkPage.Shown<NetworkSettingMainPage>();
+        Assert.Equal("W2", await AppSession.Run(() => ((NwstBox)profiles.FindByName<Picker>("NwstPicker").SelectedItem).Nmme));
+
+        await AppSession.Press(page, "SaveButton");
+        await NetworkPage.Shown<TopMainPage>();
+        Assert.Equal("W2", data.NifData.Data.Nset.NwstBox.Single().Nmme);
+    }
+
+    [Fact]
     public async Task CancelLeavesTheSettingAsItWas()
     {
         using var app = AppSession.Start();
