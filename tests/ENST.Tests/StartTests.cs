@@ -39,6 +39,8 @@ public class StartTests
             dir = first.DataDir;
             Assert.Equal(typeof(TopMainPage), (await AppSession.Run(() => AppSession.CurrentPage)).GetType());
             Assert.Equal(11, Host.MenuBuilder.RemovedMenus.Count);
+            // The test host shares its process name ("dotnet") with other processes.
+            Assert.Contains(HostDialogs.Open, d => d.Kind == HostDialogKind.AlertView && d.Message == ENST.Resources.COMMON_Msg_ENST_Already_Running);
             await AppSession.Run(() =>
             {
                 DataManager.Instance.SettingDataStore.Select(Setting("KEPT"));
