@@ -304,8 +304,9 @@ namespace Stubs
         /// <summary>What a user would read on the page on screen: labels, buttons, list rows and picks.</summary>
         private static string ScreenText()
         {
-            var lines = new List<string> { "[screen] " + ScreenElements().FirstOrDefault()?.GetType().FullName };
-            foreach (Element element in ScreenElements())
+            List<Element> elements = ScreenElements();
+            var lines = new List<string> { "[screen] " + elements.FirstOrDefault()?.GetType().FullName };
+            foreach (Element element in elements)
             {
                 switch (element)
                 {

@@ -55,6 +55,33 @@ public sealed class AppSession : IDisposable
         await Host.InvokeAsync(() => button.SendClicked());
     }
 
+    /// <summary>Types text into the named entry and leaves it, which raises its Unfocused handler (main thread).</summary>
+    public static void Enter(Element root, string entryName, string text)
+    {
+        IView entry = Find<Entry>(root, entryName);
+        ((Entry)entry).Text = text;
+        entry.IsFocused = true;
+        entry.IsFocused = false;
+    }
+
+    public static Task Type(Element root, string entryName, string text) => Run(() => Enter(root, entryName, text));
+
+    /// <summary>Waits until a page of this type is on screen and returns it.</summary>
+    public static async Task<T> Shown<T>() where T : Page
+    {
+        await Until(() => CurrentPage is T);
+        return (T)await Run(() => CurrentPage);
+    }
+
+    /// <summary>A setting with the given name holding one transfer setting and one profile.</summary>
+    public static SettingData Setting(string inName)
+    {
+        var data = new SettingData { Name = inName };
+        data.NifData.Data.Nset.SetActs(new ActsBox { Anme = "site" });
+        data.NifData.Data.Nset.SetNwst(new NwstBox { Nmme = "net" });
+        return data;
+    }
+
     /// <summary>Waits until a dialog other than the already-running alert is open and returns the newest.</summary>
     public static async Task<HostDialog> Dialog()
     {

@@ -160,31 +160,22 @@ public class FtpBrowseTests
         {
             var view = AppSession.CurrentPage.FindByName<FTPSettingMainView>("FTPSettingMainView");
             view.FindByName<Picker>("FtpmPicker").SelectedIndex = mode;
-            Type(view, "FTPServerName_Entry", server);
-            Type(view, "FTPServerPort_Entry", port);
+            AppSession.Enter(view, "FTPServerName_Entry", server);
+            AppSession.Enter(view, "FTPServerPort_Entry", port);
             if (mode == Sftp)
             {
-                Type(view, "SFTPUserName_Entry", User);
-                Type(view, "SFTPUserPass_Entry", Pass);
+                AppSession.Enter(view, "SFTPUserName_Entry", User);
+                AppSession.Enter(view, "SFTPUserPass_Entry", Pass);
             }
             else
             {
                 view.FindByName<Picker>("FttmPicker").SelectedIndex = passive ? 1 : 0;
                 view.FindByName<Picker>("LoginMethodPicker").SelectedIndex = 1;
-                Type(view, "FTPUserName_Entry", User);
-                Type(view, "FTPUserPass_Entry", Pass);
+                AppSession.Enter(view, "FTPUserName_Entry", User);
+                AppSession.Enter(view, "FTPUserPass_Entry", Pass);
             }
             return view;
         });
-    }
-
-    /// <summary>Types text into an entry and leaves it, which runs the view's Unfocused handler.</summary>
-    static void Type(Element view, string name, string text)
-    {
-        IView entry = view.FindByName<Entry>(name);
-        ((Entry)entry).Text = text;
-        entry.IsFocused = true;
-        entry.IsFocused = false;
     }
 
     /// <summary>Waits for the folder sheet showing path and returns it.</summary>

@@ -35,7 +35,7 @@ public class FtpSettingTests
         Assert.Equal("SFTP_UserName_Form SFTP_UserPass_Form", await Shown());
         Assert.Equal("22", await Text(ftp, "FTPServerPort_Entry"));
         Assert.Equal(NETWORK_FTP_MODE_N.NETWORK_FTP_MODE_ACTIVE, await AppSession.Run(() => ((PassiveMode)ftp.FindByName<Picker>("FttmPicker").SelectedItem).Value));
-        await NetworkPage.Type(ftp, "SFTPUserName_Entry", "suser");
+        await AppSession.Type(ftp, "SFTPUserName_Entry", "suser");
 
         await PickMode(NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPS);
         Assert.Equal("FTP_PassiveMode_Form FTP_UserSetting_Form FTPS_TrustConfirm_Form", await Shown());
@@ -56,7 +56,7 @@ public class FtpSettingTests
 
         await NetworkPage.Pick(ftp, "FpssPicker", p => ((ProxyOption)p).Value == NETWORK_PROXY_SERVER_N.NETWORK_PROXY_SERVER_USE);
         Assert.True(await AppSession.Run(() => ftp.FindByName<View>("FTP_ProxyServerName_Form").IsVisible));
-        await NetworkPage.Type(ftp, "FTPProxyServerName_Entry", "proxy.example");
+        await AppSession.Type(ftp, "FTPProxyServerName_Entry", "proxy.example");
         await NetworkPage.Pick(ftp, "FpssPicker", p => ((ProxyOption)p).Value == NETWORK_PROXY_SERVER_N.NETWORK_PROXY_SERVER_NO_USE);
         Assert.False(await AppSession.Run(() => ftp.FindByName<View>("FTP_ProxyServerName_Form").IsVisible));
         Assert.Equal("", await Text(ftp, "FTPProxyServerName_Entry"));
@@ -83,7 +83,7 @@ public class FtpSettingTests
         foreach (var (entry, bad, message) in entries)
         {
             Assert.Equal("", await AppSession.Run(message));
-            await NetworkPage.Type(ftp, entry, bad);
+            await AppSession.Type(ftp, entry, bad);
             Assert.True(Invalid == await AppSession.Run(message), entry);
         }
     }
@@ -149,13 +149,13 @@ public class FtpSettingTests
         dialog.Press(ENST.Resources.COMMON_Button_OK);
         Assert.IsType<ActsEditMainPage>(await AppSession.Run(() => AppSession.CurrentPage));
 
-        await NetworkPage.Type(ftp, "FTPServerName_Entry", "new.example");
-        await NetworkPage.Type(ftp, "FTPServerPort_Entry", "2121");
-        await NetworkPage.Type(ftp, "FTPFolderPath_Entry", "/up");
-        await NetworkPage.Type(ftp, "FTPUserName_Entry", "user");
-        await NetworkPage.Type(ftp, "FTPUserPass_Entry", "pass");
+        await AppSession.Type(ftp, "FTPServerName_Entry", "new.example");
+        await AppSession.Type(ftp, "FTPServerPort_Entry", "2121");
+        await AppSession.Type(ftp, "FTPFolderPath_Entry", "/up");
+        await AppSession.Type(ftp, "FTPUserName_Entry", "user");
+        await AppSession.Type(ftp, "FTPUserPass_Entry", "pass");
         await AppSession.Press(editor, "SaveButton");
-        await NetworkPage.Shown<NetworkSettingMainPage>();
+        await AppSession.Shown<NetworkSettingMainPage>();
         FtfsBox saved = DataManager.Instance.ActsBoxDataStore.DataList[0].CurrentActsModeContainer.Ftfs;
         Assert.Equal(("new.example", "2121", "/up", "user", "pass"), (saved.Ftsn, saved.Ftsp, saved.Ftfp, saved.Ftun, saved.Ftup));
         Assert.Equal(2, DataManager.Instance.ActsBoxDataStore.DataList.Count);
@@ -168,14 +168,14 @@ public class FtpSettingTests
         var a = NetworkPage.Site("A", "a.example");
         var page = await NetworkPage.Open(NetworkPage.Setting(a), a);
         var editor = await NetworkPage.Editor(page, "EditPrimary_Button");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPServerName_Entry", "changed.example");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPServerName_Entry", "changed.example");
         await AppSession.Press(editor, "CancelButton");
-        await NetworkPage.Shown<NetworkSettingMainPage>();
+        await AppSession.Shown<NetworkSettingMainPage>();
         Assert.Equal(new[] { "a.example" }, StoredServers());
 
         editor = await NetworkPage.Editor(page, "NewActs_Button");
         await AppSession.Press(editor, "CancelButton");
-        await NetworkPage.Shown<NetworkSettingMainPage>();
+        await AppSession.Shown<NetworkSettingMainPage>();
         Assert.Equal(new[] { "a.example" }, StoredServers());
     }
 
@@ -191,13 +191,13 @@ public class FtpSettingTests
         var ftp = NetworkPage.Ftp(editor);
 
         Assert.Equal("secret", await Text(ftp, "FTPUserPass_Entry"));
-        await NetworkPage.Type(ftp, "FTPServerName_Entry", "b.example");
+        await AppSession.Type(ftp, "FTPServerName_Entry", "b.example");
         Assert.Equal("", await Text(ftp, "FTPUserPass_Entry"));
-        await NetworkPage.Type(ftp, "FTPUserPass_Entry", "new");
-        await NetworkPage.Type(ftp, "FTPFolderPath_Entry", "/b");
+        await AppSession.Type(ftp, "FTPUserPass_Entry", "new");
+        await AppSession.Type(ftp, "FTPFolderPath_Entry", "/b");
         Assert.Equal("new", await Text(ftp, "FTPUserPass_Entry"));
         await AppSession.Press(editor, "SaveButton");
-        await NetworkPage.Shown<NetworkSettingMainPage>();
+        await AppSession.Shown<NetworkSettingMainPage>();
         Assert.Equal("new", DataManager.Instance.ActsBoxDataStore.DataList[0].CurrentActsModeContainer.Ftfs.Ftup);
     }
 }

@@ -47,7 +47,7 @@ internal static class NetworkPage
             return view;
         });
         await AppSession.Press(top, "EditButton");
-        var page = await Shown<NetworkSettingMainPage>();
+        var page = await AppSession.Shown<NetworkSettingMainPage>();
         return await AppSession.Run(() => (NetworkSettingMainView)((StackLayout)page.Content).Children[0]);
     }
 
@@ -55,27 +55,12 @@ internal static class NetworkPage
     public static async Task<ActsEditMainPage> Editor(NetworkSettingMainView page, string button)
     {
         await AppSession.Press(Acts(page), button);
-        return await Shown<ActsEditMainPage>();
+        return await AppSession.Shown<ActsEditMainPage>();
     }
 
     public static FTPSettingMainView Ftp(Page editor) => editor.FindByName<FTPSettingMainView>("FTPSettingMainView");
 
     public static NetworkSettingActsSettingView Acts(Element page) => page.FindByName<NetworkSettingActsSettingView>("NetworkSettingActsSettingView");
-
-    public static async Task<T> Shown<T>() where T : Page
-    {
-        await AppSession.Until(() => AppSession.CurrentPage is T);
-        return (T)await AppSession.Run(() => AppSession.CurrentPage);
-    }
-
-    /// <summary>Types the text and leaves the entry, which raises its Unfocused handler.</summary>
-    public static Task Type(Element root, string entryName, string text) => AppSession.Run(() =>
-    {
-        var entry = root.FindByName<Entry>(entryName);
-        entry.Text = text;
-        ((IView)entry).IsFocused = true;
-        ((IView)entry).IsFocused = false;
-    });
 
     public static Task Pick(Element root, string pickerName, Func<object, bool> item) => AppSession.Run(() =>
     {
@@ -98,15 +83,15 @@ public class NetworkSettingTests
         var data = NetworkPage.Setting();
         var page = await NetworkPage.Open(data);
 
-        await NetworkPage.Type(page, "NSETName_Entry", "bad name");
+        await AppSession.Type(page, "NSETName_Entry", "bad name");
         Assert.Equal(ENST.Resources.COMMON_Msg_Invalid_Input, await AppSession.Run(() => page.FindByName<Label>("NSETNameErrMsg_Label").Text));
         await AppSession.Press(page, "SaveButton");
         Assert.IsType<NetworkSettingMainPage>(await AppSession.Run(() => AppSession.CurrentPage));
 
-        await NetworkPage.Type(page, "NSETName_Entry", "NET2");
+        await AppSession.Type(page, "NSETName_Entry", "NET2");
         Assert.Equal("", await AppSession.Run(() => page.FindByName<Label>("NSETNameErrMsg_Label").Text));
         await AppSession.Press(page, "SaveButton");
-        await NetworkPage.Shown<TopMainPage>();
+        await AppSession.Shown<TopMainPage>();
         Assert.Equal("NET2", DataManager.Instance.SettingDataStore.SelectedData.Name);
         // The profile the setting held is saved back with it.
         Assert.Equal("W", DataManager.Instance.SettingDataStore.SelectedData.NifData.Data.Nset.NwstBox.Single().Nmme);
@@ -121,15 +106,15 @@ public class NetworkSettingTests
         var profiles = await AppSession.Run(() => page.FindByName<NetworkSettingNwstSettingView>("NetworkSettingNwstSettingView"));
 
         await AppSession.Press(profiles, "EditNwst_Button");
-        var editor = await NetworkPage.Shown<NwstSetting.NwstSettingMainPage>();
+        var editor = await AppSession.Shown<NwstSetting.NwstSettingMainPage>();
         var view = await AppSession.Run(() => (Element)((Layout)editor.Content).Children[0]);
-        await NetworkPage.Type(view, "NwstName_Entry", "W2");
+        await AppSession.Type(view, "NwstName_Entry", "W2");
         await AppSession.Press(view, "SaveButton");
-        await NetworkPage.Shown<NetworkSettingMainPage>();
+        await AppSession.Shown<NetworkSettingMainPage>();
         Assert.Equal("W2", await AppSession.Run(() => ((NwstBox)profiles.FindByName<Picker>("NwstPicker").SelectedItem).Nmme));
 
         await AppSession.Press(page, "SaveButton");
-        await NetworkPage.Shown<TopMainPage>();
+        await AppSession.Shown<TopMainPage>();
         Assert.Equal("W2", data.NifData.Data.Nset.NwstBox.Single().Nmme);
     }
 
@@ -141,10 +126,10 @@ public class NetworkSettingTests
         var data = NetworkPage.Setting(a);
         var page = await NetworkPage.Open(data, a, b);
 
-        await NetworkPage.Type(page, "NSETName_Entry", "OTHER");
+        await AppSession.Type(page, "NSETName_Entry", "OTHER");
         await NetworkPage.Pick(NetworkPage.Acts(page), "PrimaryPicker", s => NetworkPage.Anme(s) == "B");
         await AppSession.Press(page, "CancelButton");
-        await NetworkPage.Shown<TopMainPage>();
+        await AppSession.Shown<TopMainPage>();
         Assert.Equal("NET1", data.Name);
         Assert.Equal(new[] { "A" }, SavedSites(data));
     }
@@ -173,7 +158,7 @@ public class NetworkSettingTests
         await NetworkPage.Pick(acts, "PrimaryPicker", s => NetworkPage.Anme(s) == "B");
         Assert.Equal("C", await AppSession.Run(() => NetworkPage.Anme(acts.FindByName<Picker>("SecondaryPicker").SelectedItem)));
         await AppSession.Press((Element)acts.Parent, "SaveButton");
-        await NetworkPage.Shown<TopMainPage>();
+        await AppSession.Shown<TopMainPage>();
         Assert.Equal(new[] { "B", "C" }, SavedSites(data));
         Assert.Equal(2u, data.NifData.Data.Nset.Acnm);
 
@@ -193,26 +178,26 @@ public class NetworkSettingTests
         var acts = NetworkPage.Acts(page);
 
         var editor = await NetworkPage.Editor(page, "NewActs_Button");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPServerName_Entry", "new.example");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPFolderPath_Entry", "/up");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPUserName_Entry", "user");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPUserPass_Entry", "pass");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPServerName_Entry", "new.example");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPFolderPath_Entry", "/up");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPUserName_Entry", "user");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPUserPass_Entry", "pass");
         await AppSession.Press(editor, "SaveButton");
-        await NetworkPage.Shown<NetworkSettingMainPage>();
+        await AppSession.Shown<NetworkSettingMainPage>();
         Assert.Equal(2, await AppSession.Run(() => acts.FindByName<Picker>("PrimaryPicker").ItemsSource.Count));
 
         editor = await NetworkPage.Editor(page, "EditPrimary_Button");
         Assert.Equal("a.example", await AppSession.Run(() => NetworkPage.Ftp(editor).FindByName<Entry>("FTPServerName_Entry").Text));
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPServerName_Entry", "a2.example");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPFolderPath_Entry", "/a");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPUserName_Entry", "user");
-        await NetworkPage.Type(NetworkPage.Ftp(editor), "FTPUserPass_Entry", "pass");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPServerName_Entry", "a2.example");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPFolderPath_Entry", "/a");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPUserName_Entry", "user");
+        await AppSession.Type(NetworkPage.Ftp(editor), "FTPUserPass_Entry", "pass");
         await AppSession.Press(editor, "SaveButton");
-        await NetworkPage.Shown<NetworkSettingMainPage>();
+        await AppSession.Shown<NetworkSettingMainPage>();
         Assert.Equal("a2.example", await AppSession.Run(() => ((ActsBox)acts.FindByName<Picker>("PrimaryPicker").SelectedItem).CurrentActsModeContainer.Ftfs.Ftsn));
 
         await AppSession.Press(page, "SaveButton");
-        await NetworkPage.Shown<TopMainPage>();
+        await AppSession.Shown<TopMainPage>();
         Assert.Equal("a2.example", data.NifData.Data.Nset.ActsBox[0].CurrentActsModeContainer.Ftfs.Ftsn);
     }
 

@@ -24,15 +24,6 @@ public class NwstSettingTests
 
     private static T ViewOf<T>(Page page) where T : View => (T)((Layout)((ContentPage)page).Content).Children[0];
 
-    /// <summary>Types text into an entry and moves the focus away, which raises its Unfocused.</summary>
-    private static Task Type(Element root, string entryName, string text) => AppSession.Run(() =>
-    {
-        var entry = AppSession.Find<Entry>(root, entryName);
-        entry.Text = text;
-        ((IView)entry).IsFocused = true;
-        ((IView)entry).IsFocused = false;
-    });
-
     /// <summary>Picks the picker item whose Name is the given text, as a user picks a row.</summary>
     private static Task Pick(Element root, string pickerName, string itemName) => AppSession.Run(() =>
     {
@@ -42,12 +33,6 @@ public class NwstSettingTests
     });
 
     private static Task<bool> Visible(Element root, string name) => AppSession.Run(() => AppSession.Find<VisualElement>(root, name).IsVisible);
-
-    private static async Task<T> PageOpened<T>() where T : Page
-    {
-        await AppSession.Until(() => AppSession.CurrentPage is T);
-        return (T)await AppSession.Run(() => AppSession.CurrentPage);
-    }
 
     private static async Task AnswerAlert(string message)
     {
@@ -78,7 +63,7 @@ public class NwstSettingTests
             PageManager.Instance.IsNwstSettingNew = inIsNew;
             AppSession.Navigation.PushAsync(new NwstSettingMainPage());
         });
-        return ViewOf<NwstSettingMainView>(await PageOpened<NwstSettingMainPage>());
+        return ViewOf<NwstSettingMainView>(await AppSession.Shown<NwstSettingMainPage>());
     }
 
     private static NwstBox Saved() => DataManager.Instance.NwstBoxDataStore.SelectedData;
@@ -91,28 +76,28 @@ public class NwstSettingTests
         using var app = AppSession.Start();
         var top = await AppSession.Run(() => AppSession.CurrentPage);
         await AppSession.Press(((ContentPage)top).Content, "NewButton");
-        var wizard = ViewOf<NetworkSettingWizardMainView>(await PageOpened<NetworkSettingWizardMainPage>());
+        var wizard = ViewOf<NetworkSettingWizardMainView>(await AppSession.Shown<NetworkSettingWizardMainPage>());
 
         // Step 1: a new transfer setting.
         await AppSession.Press(wizard, "Btn_NewCreate");
-        var acts = await PageOpened<ActsEdit.ActsEditMainPage>();
-        await Type(acts, "FTPServerName_Entry", "127.0.0.1");
-        await Type(acts, "FTPServerPort_Entry", "21");
-        await Type(acts, "FTPFolderPath_Entry", "photos");
-        await Type(acts, "FTPUserName_Entry", "cam");
-        await Type(acts, "FTPUserPass_Entry", "secret");
+        var acts = await AppSession.Shown<ActsEdit.ActsEditMainPage>();
+        await AppSession.Type(acts, "FTPServerName_Entry", "127.0.0.1");
+        await AppSession.Type(acts, "FTPServerPort_Entry", "21");
+        await AppSession.Type(acts, "FTPFolderPath_Entry", "photos");
+        await AppSession.Type(acts, "FTPUserName_Entry", "cam");
+        await AppSession.Type(acts, "FTPUserPass_Entry", "secret");
         await AppSession.Press(acts, "SaveButton");
-        await PageOpened<NetworkSettingWizardMainPage>();
+        await AppSession.Shown<NetworkSettingWizardMainPage>();
 
         // Step 2: a new profile, cancelled once: the wizard stays at step 2 and keeps no profile.
         await AppSession.Press(wizard, "Btn_NewCreate");
-        var view = ViewOf<NwstSettingMainView>(await PageOpened<NwstSettingMainPage>());
+        var view = ViewOf<NwstSettingMainView>(await AppSession.Shown<NwstSettingMainPage>());
         await AppSession.Press(view, "CancelButton");
-        await PageOpened<NetworkSettingWizardMainPage>();
+        await AppSession.Shown<NetworkSettingWizardMainPage>();
         Assert.Equal(0, await AppSession.Run(() => DataManager.Instance.NwstBoxDataStore.DataList.Count));
 
         await AppSession.Press(wizard, "Btn_NewCreate");
-        view = ViewOf<NwstSettingMainView>(await PageOpened<NwstSettingMainPage>());
+        view = ViewOf<NwstSettingMainView>(await AppSession.Shown<NwstSettingMainPage>());
         Assert.Equal(new[] { ENST.Resources.NwstSetting_Picker_Choise_NWInterface_Ether, ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless, NetworkInterface.NetworkIFString(NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER_WIRELESS_BONDING) },
             await AppSession.Run(() => AppSession.Find<Picker>(view, "InterfacePicker").Items.ToList()));
         Assert.Equal(new[] { ENST.Resources.WirelessLANSetting_Choise_Connection_Infra, ENST.Resources.WirelessLANSetting_Choise_Connection_CameraAP_Manual },
@@ -120,13 +105,13 @@ public class NwstSettingTests
         Assert.False(await Visible(view, "Wireless_Form"));
 
         // A name with a space is refused.
-        await Type(view, "NwstName_Entry", "my net");
+        await AppSession.Type(view, "NwstName_Entry", "my net");
         Assert.Equal(ENST.Resources.COMMON_Msg_Invalid_Input, await AppSession.Run(() => ((NwstSettingViewModel)view.BindingContext).NwstNameErrMsg));
         await AppSession.Press(view, "SaveButton");
         await AnswerAlert(ENST.Resources.COMMON_Msg_CannotSaveMsg);
 
         // Wireless without a wireless setting is refused; the camera's access point gets its preset.
-        await Type(view, "NwstName_Entry", "Studio");
+        await AppSession.Type(view, "NwstName_Entry", "Studio");
         await Pick(view, "InterfacePicker", ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless);
         Assert.True(await Visible(view, "Wireless_Form"));
         await Pick(view, "ConnectMethodPicker", ENST.Resources.WirelessLANSetting_Choise_Connection_CameraAP_Manual);
@@ -139,7 +124,7 @@ public class NwstSettingTests
         await Pick(view, "InterfacePicker", ENST.Resources.NwstSetting_Picker_Choise_NWInterface_Ether);
         Assert.False(await Visible(view, "Wireless_Form"));
         await AppSession.Press(view, "SaveButton");
-        await PageOpened<NetworkSettingWizardMainPage>();
+        await AppSession.Shown<NetworkSettingWizardMainPage>();
 
         var saved = await AppSession.Run(Saved);
         Assert.Equal("Studio", saved.Nmme);
@@ -165,7 +150,7 @@ public class NwstSettingTests
         // TCP/IP settings and has its wireless setting.
         Assert.Equal(new[] { ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless }, await AppSession.Run(() => AppSession.Find<Picker>(view, "InterfacePicker").Items.ToList()));
         Assert.Equal(new[] { ENST.Resources.WirelessLANSetting_Choise_Connection_Infra }, await AppSession.Run(() => AppSession.Find<Picker>(view, "ConnectMethodPicker").Items.ToList()));
-        await Type(view, "NwstName_Entry", "New");
+        await AppSession.Type(view, "NwstName_Entry", "New");
         await AppSession.Press(view, "SaveButton");
         await AppSession.Until(() => AppSession.CurrentPage is not NwstSettingMainPage);
 
@@ -181,7 +166,7 @@ public class NwstSettingTests
         using var app = AppSession.Start();
         var view = await OpenProfile();
         await AppSession.Press(view, "TCPIPButton");
-        var page = await PageOpened<TCPIPSettingMainPage>();
+        var page = await AppSession.Shown<TCPIPSettingMainPage>();
         var vm = await AppSession.Run(() => (TCPIPSettingViewModel)ViewOf<TCPIPSettingMainView>(page).BindingContext);
 
         // A new wired profile: automatic address and DNS, no IPv6.
@@ -193,12 +178,12 @@ public class NwstSettingTests
         await Pick(page, "Ipv4AutoOrManualPicker", ENST.Resources.TCPIPSetting_Choise_Manual);
         Assert.True(await Visible(page, "IPv4_IPSetting"));
         Assert.True(await Visible(page, "IPv4DNSSetting"));
-        await Type(page, "Ipv4Adr_Entry", "127.0.0.256");
+        await AppSession.Type(page, "Ipv4Adr_Entry", "127.0.0.256");
         Assert.Equal(ENST.Resources.COMMON_Msg_Invalid_Input, await AppSession.Run(() => vm.Ipv4AdrInvalidMessage));
         await AppSession.Press(page, "SaveButton");
         await AnswerAlert(ENST.Resources.COMMON_Msg_CannotSaveTitle);
-        await Type(page, "Ipv4Adr_Entry", "127.0.0.1");
-        await Type(page, "Ipv4Pdns_Entry", "127.0.0.1");
+        await AppSession.Type(page, "Ipv4Adr_Entry", "127.0.0.1");
+        await AppSession.Type(page, "Ipv4Pdns_Entry", "127.0.0.1");
         Assert.Equal("", await AppSession.Run(() => vm.Ipv4AdrInvalidMessage));
 
         // IPv6 in use shows its section; a manual IPv6 address shows address, prefix and gateway.
@@ -208,16 +193,16 @@ public class NwstSettingTests
         await Pick(page, "Ipv6AutoOrManualPicker", ENST.Resources.COMMON_Picker_Choise_Manual);
         Assert.True(await Visible(page, "IPv6_IPSetting"));
         Assert.True(await Visible(page, "IPv6DNSSetting"));
-        await Type(page, "Ipv6Adr_Entry", "::1");
-        await Type(page, "Ipv6pf_Entry", "129");
+        await AppSession.Type(page, "Ipv6Adr_Entry", "::1");
+        await AppSession.Type(page, "Ipv6pf_Entry", "129");
         Assert.Equal(ENST.Resources.COMMON_Msg_Invalid_Input, await AppSession.Run(() => vm.Ipv6V6pfInvalidMessage));
         await AppSession.Press(page, "SaveButton");
         await AnswerAlert(ENST.Resources.COMMON_Msg_CannotSaveTitle);
-        await Type(page, "Ipv6pf_Entry", "48");
-        await Type(page, "Ipv6gw_Entry", "::1");
-        await Type(page, "Ipv6pd_Entry", "::1");
+        await AppSession.Type(page, "Ipv6pf_Entry", "48");
+        await AppSession.Type(page, "Ipv6gw_Entry", "::1");
+        await AppSession.Type(page, "Ipv6pd_Entry", "::1");
         await AppSession.Press(page, "SaveButton");
-        await PageOpened<NwstSettingMainPage>();
+        await AppSession.Shown<NwstSettingMainPage>();
 
         // The profile editor took what the page saved, and saves it into the profile list.
         await AppSession.Press(view, "SaveButton");
@@ -238,7 +223,7 @@ public class NwstSettingTests
         var view = await OpenProfile();
         await Pick(view, "InterfacePicker", ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless);
         await AppSession.Press(view, "WirelessLANButton");
-        var page = await PageOpened<WirelessLANSettingMainPage>();
+        var page = await AppSession.Shown<WirelessLANSettingMainPage>();
         var vm = await AppSession.Run(() => (WirelessLanSettingViewModel)AppSession.Find<View>(page, "WirelessLANSettingMainView").BindingContext);
 
         // Infrastructure: SSID with search and authentication; open authentication asks for the
@@ -260,17 +245,17 @@ public class NwstSettingTests
         // A shared key is WEP: key index and key, checked as WEP keys; the SSID is 1 to 32 characters.
         await Pick(page, "Wnau_Picker", ENST.Resources.WirelessLANSetting_Choise_NWAuth_Shared);
         Assert.True(await Visible(page, "KeyIndex_Form"));
-        await Type(page, "Pass_Entry", "abcdefgh");
+        await AppSession.Type(page, "Pass_Entry", "abcdefgh");
         Assert.Equal(ENST.Resources.COMMON_Msg_Invalid_Input, await AppSession.Run(() => vm.PassKeyInvalidMessage));
-        await Type(page, "SSID_Entry", new string('s', 33));
+        await AppSession.Type(page, "SSID_Entry", new string('s', 33));
         Assert.Equal(ENST.Resources.COMMON_Msg_Invalid_Input, await AppSession.Run(() => vm.SSIDInvalidMessage));
         await AppSession.Press(page, "SaveButton");
         await AnswerAlert(ENST.Resources.COMMON_Msg_CannotSaveTitle);
-        await Type(page, "SSID_Entry", "Office 2F");
-        await Type(page, "Pass_Entry", "0123456789");
+        await AppSession.Type(page, "SSID_Entry", "Office 2F");
+        await AppSession.Type(page, "Pass_Entry", "0123456789");
         await Pick(page, "Ewki_Picker", "3");
         await AppSession.Press(page, "SaveButton");
-        await PageOpened<NwstSettingMainPage>();
+        await AppSession.Shown<NwstSettingMainPage>();
         var wset = await AppSession.Run(() => Editing(view).Wset);
         Assert.Equal(("Office 2F", NETWORK_AUTHENTICATION_N.NETWORK_AUTHENTICATION_SHARED, NETWORK_ENCRYPTION_N.NETWORK_ENCRYPTION_WEP),
             (wset.SSID, wset.Wnau, wset.Wnab.Crtp));
@@ -280,7 +265,7 @@ public class NwstSettingTests
         // AES asks for an 8-character key.
         await Pick(view, "ConnectMethodPicker", ENST.Resources.WirelessLANSetting_Choise_Connection_CameraAP_Manual);
         await AppSession.Press(view, "WirelessLANButton");
-        page = await PageOpened<WirelessLANSettingMainPage>();
+        page = await AppSession.Shown<WirelessLANSettingMainPage>();
         Assert.False(await Visible(page, "SSID_Button_Search"));
         Assert.False(await Visible(page, "Auth_Form"));
         Assert.True(await Visible(page, "Channel_Form"));
@@ -288,9 +273,9 @@ public class NwstSettingTests
         await Pick(page, "Crtp_Picker", ENST.Resources.WirelessLANSetting_Choise_Encryption_AES);
         Assert.True(await Visible(page, "Pass_Form"));
         await Pick(page, "Nwch_Picker", "6 ch");
-        await Type(page, "Pass_Entry", "abcd1234");
+        await AppSession.Type(page, "Pass_Entry", "abcd1234");
         await AppSession.Press(page, "SaveButton");
-        await PageOpened<NwstSettingMainPage>();
+        await AppSession.Shown<NwstSettingMainPage>();
 
         await AppSession.Press(view, "SaveButton");
         await AppSession.Until(() => AppSession.CurrentPage is not NwstSettingMainPage);
@@ -307,7 +292,7 @@ public class NwstSettingTests
         var view = await OpenProfile();
         await Pick(view, "InterfacePicker", ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless);
         await AppSession.Press(view, "WirelessLANButton");
-        var page = await PageOpened<WirelessLANSettingMainPage>();
+        var page = await AppSession.Shown<WirelessLANSettingMainPage>();
         try
         {
             SetNativeEnv("ENST_SIM_WIFI", "", 1);

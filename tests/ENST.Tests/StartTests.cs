@@ -22,14 +22,6 @@ public class StartTests
         return System.Text.Encoding.UTF8.GetString(stream.ToArray());
     }
 
-    private static SettingData Setting(string inName)
-    {
-        var data = new SettingData { Name = inName };
-        data.NifData.Data.Nset.SetActs(new ActsBox { Anme = "site" });
-        data.NifData.Data.Nset.SetNwst(new NwstBox { Nmme = "net" });
-        return data;
-    }
-
     [Fact]
     public async Task DataSavedAtStopIsRestoredByTheNextStart()
     {
@@ -43,7 +35,7 @@ public class StartTests
             Assert.Contains(HostDialogs.Open, d => d.Kind == HostDialogKind.AlertView && d.Message == ENST.Resources.COMMON_Msg_ENST_Already_Running);
             await AppSession.Run(() =>
             {
-                DataManager.Instance.SettingDataStore.Select(Setting("KEPT"));
+                DataManager.Instance.SettingDataStore.Select(AppSession.Setting("KEPT"));
                 DataManager.Instance.NwstBoxDataStore.Select(new NwstBox { Nmme = "net" });
                 // An entry created and never saved is dropped at stop.
                 DataManager.Instance.ActsBoxDataStore.SelectNewData(new ActsBox { Anme = "unsaved" });
@@ -74,7 +66,7 @@ public class StartTests
         {
             aes.Key = key;
             aes.IV = iv;
-            byte[] plain = System.Text.Encoding.UTF8.GetBytes(Xml(new[] { Setting("OLD") }));
+            byte[] plain = System.Text.Encoding.UTF8.GetBytes(Xml(new[] { AppSession.Setting("OLD") }));
             File.WriteAllBytes(Path.Combine(dir, "SettingData.bin"), aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length));
         }
 
@@ -89,7 +81,7 @@ public class StartTests
     public async Task ANewerVersionShowsTheNoticeAndIsNotWrittenBack()
     {
         string dir = NewDir();
-        string xml = Xml(new[] { Setting("NEW") }).Replace("<Version>1</Version>", "<Version>99</Version>");
+        string xml = Xml(new[] { AppSession.Setting("NEW") }).Replace("<Version>1</Version>", "<Version>99</Version>");
         string path = Path.Combine(dir, "SettingData.bin");
         byte[] file;
         using (AppSession.Start(dir))
@@ -112,7 +104,7 @@ public class StartTests
         string dir = NewDir();
         using (AppSession.Start(dir))
         {
-            await AppSession.Run(() => DataManager.Instance.SettingDataStore.Select(Setting("X")));
+            await AppSession.Run(() => DataManager.Instance.SettingDataStore.Select(AppSession.Setting("X")));
         }
         string path = Path.Combine(dir, "SettingData.bin");
         byte[] bytes = File.ReadAllBytes(path);

@@ -13,18 +13,10 @@ public class TopScreenTests
 {
     private static Task<TopMainView> View() => AppSession.Run(() => (TopMainView)((TopMainPage)AppSession.CurrentPage).Content);
 
-    private static SettingData Setting(string inName)
-    {
-        var data = new SettingData { Name = inName };
-        data.NifData.Data.Nset.SetActs(new ActsBox { Anme = "site" });
-        data.NifData.Data.Nset.SetNwst(new NwstBox { Nmme = "net" });
-        return data;
-    }
-
     /// <summary>A setting file as the program writes it, with the given name.</summary>
     private static string SettingFile(string inName)
     {
-        var data = Setting(inName);
+        var data = AppSession.Setting(inName);
         string path = Path.Combine(Directory.CreateTempSubdirectory("enst-file-").FullName, inName + ".nif");
         Assert.Equal(0, data.SaveToFile(path));
         return path;
@@ -49,8 +41,8 @@ public class TopScreenTests
             dir = first.DataDir;
             await AppSession.Run(() =>
             {
-                DataManager.Instance.SettingDataStore.Select(Setting("ONE"));
-                DataManager.Instance.SettingDataStore.Select(Setting("TWO"));
+                DataManager.Instance.SettingDataStore.Select(AppSession.Setting("ONE"));
+                DataManager.Instance.SettingDataStore.Select(AppSession.Setting("TWO"));
             });
         }
         using var app = AppSession.Start(dir);

@@ -81,13 +81,7 @@ public class WizardTests
     {
         using var app = AppSession.Start();
         var wizard = await ToFinishStep();
-        await AppSession.Run(() =>
-        {
-            IView entry = wizard.FindByName<Entry>("NSET_Name_Entry");
-            ((Entry)entry).Text = "MY SET";
-            entry.IsFocused = true;
-            entry.IsFocused = false;
-        });
+        await AppSession.Type(wizard, "NSET_Name_Entry", "MY SET");
         var vm = (ENST.NetworkSettingWizard.SettingDataSelectViewModel)wizard.BindingContext;
         Assert.Equal(ENST.Resources.COMMON_Msg_Invalid_Input, await AppSession.Run(() => vm.NSETNameErrMsg));
 
