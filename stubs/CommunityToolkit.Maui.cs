@@ -1,9 +1,11 @@
 // Stands in for CommunityToolkit.Maui's popup (the v1-v11 API: settable Size, Close(object),
-// ShowPopupAsync returning the Close result). A shown popup is a host dialog (Stubs.HostDialogs)
-// whose own buttons, and labels with a tap gesture, a test or a line on standard input presses.
+// ShowPopupAsync returning the Close result), its FileSaver and UseMauiCommunityToolkit. A shown
+// popup is a host dialog (Stubs.HostDialogs) whose own buttons, and labels with a tap gesture, a
+// test or a line on standard input presses; FileSaver asks the host's save dialog.
 using System.Reflection;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Hosting;
 using Stubs;
 
 [assembly: XmlnsDefinition("http://schemas.microsoft.com/dotnet/2022/maui/toolkit", "CommunityToolkit.Maui.Views")]
@@ -113,4 +115,49 @@ namespace CommunityToolkit.Maui.Views
             return popup.Show(page, token);
         }
     }
+}
+
+namespace CommunityToolkit.Maui
+{
+    public static class AppBuilderExtensions
+    {
+        /// <summary>The toolkit's services need no setting up on this host.</summary>
+        public static MauiAppBuilder UseMauiCommunityToolkit(this MauiAppBuilder builder)
+        {
+            return builder;
+        }
+    }
+}
+
+namespace CommunityToolkit.Maui.Storage
+{
+    public sealed class FileSaver
+    {
+        public static FileSaver Default { get; } = new FileSaver();
+
+        /// <summary>
+        /// Lets the user choose where to save, starting from initialPath and fileName, and writes
+        /// stream there. FilePath is the chosen path, also when it cannot be written (the caller's
+        /// own write reports that), or null when the user cancelled.
+        /// </summary>
+        public async Task<FileSaverResult> SaveAsync(string initialPath, string fileName, Stream stream, CancellationToken cancellationToken = default)
+        {
+            string path = await HostDialogs.PickSavePathAsync(Path.Combine(initialPath ?? "", fileName));
+            if (path != null)
+            {
+                try
+                {
+                    using FileStream file = File.Create(path);
+                    await stream.CopyToAsync(file, cancellationToken);
+                }
+                catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+                {
+                    Console.WriteLine("[host] cannot write " + path + ": " + e.Message);
+                }
+            }
+            return new FileSaverResult(path);
+        }
+    }
+
+    public sealed record FileSaverResult(string FilePath);
 }

@@ -177,7 +177,7 @@ namespace Stubs
         }
 
         /// <summary>The save panel, proposing suggestedName: the chosen path, or null if cancelled.</summary>
-        public static Task<string> PickSavePathAsync(string suggestedName)
+        internal static Task<string> PickSavePathAsync(string suggestedName)
         {
             return AskAsync(HostDialogKind.SaveFile, "Save As", suggestedName);
         }

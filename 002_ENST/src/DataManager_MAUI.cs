@@ -246,7 +246,8 @@ namespace ENST
             bool result = false;
             if (inObject != null && IsDataExist(inObject))
             {
-                selectedIndex = dataList.IndexOf(inObject);
+                // The entry found may be another object with the same Id or content.
+                selectedIndex = dataList.IndexOf(dataList.FirstOrDefault(data => IsSameEntry(data, inObject)));
 
                 result = true;
                 if (SelectedData != null)
@@ -293,6 +294,20 @@ namespace ENST
         {
             isNewCreated = true;
             return Select(inObject);
+        }
+
+        /// <summary>
+        /// True if the two entries count as the same in IsDataExist: an equal Id or matching content.
+        /// </summary>
+        static bool IsSameEntry(T inData, T inObject)
+        {
+            return (inData, inObject) switch
+            {
+                (SettingData data, SettingData param) => data.Id == param.Id || DataBox.IsMatchBox(param.NifData.Data, data.NifData.Data),
+                (ActsBox data, ActsBox param) => data.Id == param.Id || ActsBox.IsMatchBox(param, data),
+                (NwstBox data, NwstBox param) => data.Id == param.Id || NwstBox.IsMatchBox(param, data),
+                _ => false,
+            };
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Threading.Tasks;
+using CommunityToolkit.Maui.Storage;
 
 namespace ENST
 {
@@ -60,7 +61,8 @@ namespace ENST
         {
             FMReturn ret = new FMReturn();
             string suggested = inPath ?? Path.Combine(GetUserDataPath(), inData.Name + ".nif");
-            ret.selectedPath = await Stubs.HostDialogs.PickSavePathAsync(suggested);
+            // The saver creates the chosen file; SaveToFile writes the setting into it.
+            ret.selectedPath = (await FileSaver.Default.SaveAsync(Path.GetDirectoryName(suggested), Path.GetFileName(suggested), Stream.Null)).FilePath;
             if (ret.selectedPath == null)
             {
                 ret.error.ErrorCode = ENSTError.ERROR_CODE.ENST_ERROR_FILE_CANCEL;

@@ -17,11 +17,12 @@ namespace ENST
     public class FtpManager
     {
         /// <summary>
-        /// Connection settings of one request. For FTPS, isTrust checks the server certificate
-        /// against the system's trusted roots; otherwise a certificate file at certPath, when
-        /// given, must be the server certificate or its issuer. allowInvalidFtpsCertificateForThisConnection
-        /// accepts any certificate, after the user agreed. For SFTP the server's host key must
-        /// match approvedSftpHostKeyFingerprint ("SHA256:" and unpadded base64).
+        /// Connection settings of one request. For FTPS, isTrust accepts the server certificate as
+        /// it is; otherwise a certificate file at certPath, when given, must be the server
+        /// certificate or its issuer, and without one the system's trusted roots decide.
+        /// allowInvalidFtpsCertificateForThisConnection accepts any certificate, after the user
+        /// agreed. For SFTP the server's host key must match approvedSftpHostKeyFingerprint
+        /// ("SHA256:" and unpadded base64).
         /// </summary>
         public class FtpParam
         {
@@ -248,7 +249,7 @@ namespace ENST
         /// <summary>Returns null when the server certificate is accepted, otherwise why not.</summary>
         static string CheckCertificate(FtpParam param, FtpSslValidationEventArgs e)
         {
-            if (param.allowInvalidFtpsCertificateForThisConnection)
+            if (param.isTrust || param.allowInvalidFtpsCertificateForThisConnection)
             {
                 return null;
             }

@@ -1,3 +1,5 @@
+using CommunityToolkit.Maui;
+
 namespace ENST
 {
     public static class MauiProgram
@@ -7,7 +9,7 @@ namespace ENST
             // The input checks count bytes in Shift-JIS, which .NET serves through the code pages provider.
             System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             var builder = MauiApp.CreateBuilder();
-            builder.UseMauiApp<App>();
+            builder.UseMauiApp<App>().UseMauiCommunityToolkit();
             return builder.Build();
         }
     }

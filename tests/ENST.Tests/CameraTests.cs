@@ -144,6 +144,15 @@ public class CameraTests
             Assert.Single(list);
             Assert.NotSame(data, list[0]);
             Assert.Equal(written, await AppSession.Run(() => list[0].Binary));
+
+            // Reading it again while it is the second row keeps that row selected.
+            await AddSetting("OTHER");
+            await AppSession.Run(() => Top().FindByName<ListView>("SettingListView").SelectedItem = list[0]);
+            await Act(await OpenSlots("CameraReadButton"), 2);
+            await Result(ENST.Resources.CameraWftDatas_Msg_Success);
+            await AppSession.Until(() => AppSession.CurrentPage is TopMainPage);
+            Assert.Equal(2, await AppSession.Run(() => DataManager.Instance.SettingDataStore.DataList.Count));
+            Assert.Same(list[0], await AppSession.Run(() => DataManager.Instance.SettingDataStore.SelectedData));
         }
         finally
         {

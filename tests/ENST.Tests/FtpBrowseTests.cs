@@ -65,6 +65,14 @@ public class FtpBrowseTests
         await Alert(ENST.Resources.COMMON_Msg_Warning, ENST.Resources.COMMON_Button_Yes);
         (await Sheet("/")).Press(Decide);
         await AppSession.Until(() => view.FindByName<Entry>("FTPFolderPath_Entry").Text == "/");
+
+        // "Trust" accepts the server's certificate without asking.
+        await AppSession.Run(() => view.FindByName<Picker>("FstsPicker").SelectedIndex = 1);
+        Assert.Equal(ENST.Resources.COMMON_Picker_Trust, await AppSession.Run(() => view.FindByName<Picker>("FstsPicker").Items[1]));
+        await AppSession.Press(view, "FTP_Refer_Button");
+        (await Sheet("/")).Press("docs");
+        (await Sheet("/docs")).Press(Decide);
+        await AppSession.Until(() => view.FindByName<Entry>("FTPFolderPath_Entry").Text == "/docs");
     }
 
     [Fact]

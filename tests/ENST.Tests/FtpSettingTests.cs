@@ -125,6 +125,7 @@ public class FtpSettingTests
     {
         var vm = new FtpSettingViewModel();
         string twoByte = ENST.Resources.COMMON_Msg_Error_InputPassword_2byte_short;
+        Assert.Contains("one-byte", twoByte);
         foreach (var (password, message) in new[] { ("se cret!", ""), ("パスワード", twoByte), ("a^b", Invalid), ("", Invalid) })
         {
             vm.InputFtpUserPass = password;

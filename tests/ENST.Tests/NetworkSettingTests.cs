@@ -105,8 +105,15 @@ public class NetworkSettingTests
         var page = await NetworkPage.Open(data);
         var profiles = await AppSession.Run(() => page.FindByName<NetworkSettingNwstSettingView>("NetworkSettingNwstSettingView"));
 
+        // Cancelling the profile page leaves the profile list (which lacks the setting's own profile) empty.
         await AppSession.Press(profiles, "EditNwst_Button");
         var editor = await AppSession.Shown<NwstSetting.NwstSettingMainPage>();
+        await AppSession.Press(await AppSession.Run(() => (Element)((Layout)editor.Content).Children[0]), "CancelButton");
+        await AppSession.Shown<NetworkSettingMainPage>();
+        Assert.Empty(await AppSession.Run(() => DataManager.Instance.NwstBoxDataStore.DataList.ToList()));
+
+        await AppSession.Press(profiles, "EditNwst_Button");
+        editor = await AppSession.Shown<NwstSetting.NwstSettingMainPage>();
         var view = await AppSession.Run(() => (Element)((Layout)editor.Content).Children[0]);
         await AppSession.Type(view, "NwstName_Entry", "W2");
         await AppSession.Press(view, "SaveButton");
@@ -124,7 +131,12 @@ public class NetworkSettingTests
         using var app = AppSession.Start();
         ActsBox a = NetworkPage.Site("A", "a.example"), b = NetworkPage.Site("B", "b.example");
         var data = NetworkPage.Setting(a);
-        var page = await NetworkPage.Open(data, a, b);
+        var page = await NetworkPage.Open(data, b);
+
+        // Cancelling the editor of the setting's own site, which the list lacks, leaves the list as it was.
+        await AppSession.Press(await NetworkPage.Editor(page, "EditPrimary_Button"), "CancelButton");
+        await AppSession.Shown<NetworkSettingMainPage>();
+        Assert.Equal(new[] { "B" }, await AppSession.Run(() => DataManager.Instance.ActsBoxDataStore.DataList.Select(s => s.Anme).ToList()));
 
         await AppSession.Type(page, "NSETName_Entry", "OTHER");
         await NetworkPage.Pick(NetworkPage.Acts(page), "PrimaryPicker", s => NetworkPage.Anme(s) == "B");

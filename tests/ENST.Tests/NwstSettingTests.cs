@@ -151,11 +151,17 @@ public class NwstSettingTests
         Assert.Equal(new[] { ENST.Resources.NwstSetting_Picker_Choise_NWInterface_InWireless }, await AppSession.Run(() => AppSession.Find<Picker>(view, "InterfacePicker").Items.ToList()));
         Assert.Equal(new[] { ENST.Resources.WirelessLANSetting_Choise_Connection_Infra }, await AppSession.Run(() => AppSession.Find<Picker>(view, "ConnectMethodPicker").Items.ToList()));
         await AppSession.Type(view, "NwstName_Entry", "New");
+        // A wireless-only profile's TCP/IP page offers Auto and Manual, and saving it unchanged keeps the address mode.
+        await AppSession.Press(view, "TCPIPButton");
+        var tcpip = await AppSession.Shown<TCPIPSettingMainPage>();
+        Assert.Equal(new[] { ENST.Resources.TCPIPSetting_Choise_Auto, ENST.Resources.TCPIPSetting_Choise_Manual }, await AppSession.Run(() => AppSession.Find<Picker>(tcpip, "Ipv4AutoOrManualPicker").Items.ToList()));
+        await AppSession.Press(tcpip, "SaveButton");
+        await AppSession.Shown<NwstSettingMainPage>();
         await AppSession.Press(view, "SaveButton");
         await AppSession.Until(() => AppSession.CurrentPage is not NwstSettingMainPage);
 
         var saved = Assert.Single(await AppSession.Run(() => DataManager.Instance.NwstBoxDataStore.DataList.ToList()));
-        Assert.Equal(("New", "Home", NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL), (saved.Nmme, saved.Wset.SSID, saved.Ipv4.Dnss));
+        Assert.Equal(("New", "Home", NETWORK_DNS_SETTING_N.NETWORK_DNS_SETTING_MANUAL, NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT), (saved.Nmme, saved.Wset.SSID, saved.Ipv4.Dnss, saved.Ipv4.Ipat));
         Assert.False(PageManager.Instance.IsNwstSettingCancel);
         Assert.Equal(PageManager.PAGE_TYPE.PAGE_NETWORK, PageManager.Instance.NextPage);
     }

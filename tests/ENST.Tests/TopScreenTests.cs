@@ -49,6 +49,8 @@ public class TopScreenTests
         TopMainView view = await View();
         Assert.Equal("(2)", await AppSession.Run(() => view.FindByName<Label>("ItemsCountLabel").Text));
         Assert.StartsWith("Ver.", await AppSession.Run(() => view.FindByName<Label>("VersionLabel").Text));
+        // The list shows the store's selection as selected.
+        Assert.Same(await AppSession.Run(() => DataManager.Instance.SettingDataStore.SelectedData), await AppSession.Run(() => ((ListView)view.FindByName("SettingListView")).SelectedItem));
 
         SettingData one = await AppSession.Run(() => DataManager.Instance.SettingDataStore.DataList.Single(d => d.Name == "ONE"));
         await AppSession.Run(() => ((ListView)view.FindByName("SettingListView")).SelectedItem = one);

@@ -113,17 +113,26 @@ namespace ENST.NetworkSetting
         }
 
         /// <summary>
-        /// Selects the primary in the transfer-setting list for the editor (a set's own entry is
-        /// added to the list).
+        /// Selects the primary in the transfer-setting list for the editor or a delete.
         /// </summary>
         public bool RememberPrimaryIndex()
         {
-            return primarySelectedItem != null && actsBoxDataStore.Select(primarySelectedItem);
+            return SelectForEdit(primarySelectedItem);
         }
 
         public bool RememberSecondaryIndex()
         {
-            return secondarySelectedItem != null && actsBoxDataStore.Select(secondarySelectedItem);
+            return SelectForEdit(secondarySelectedItem);
+        }
+
+        /// <summary>
+        /// A set's own entry that the list lacks is added as a new entry, so cancelling the editor
+        /// removes it again; one left from an earlier call (a delete not confirmed) is dropped first.
+        /// </summary>
+        private bool SelectForEdit(ActsBox inBox)
+        {
+            actsBoxDataStore.Cancel();
+            return inBox != null && (actsBoxDataStore.IsDataExist(inBox) ? actsBoxDataStore.Select(inBox) : actsBoxDataStore.SelectNewData(inBox));
         }
 
         /// <summary>
@@ -151,6 +160,8 @@ namespace ENST.NetworkSetting
 
         private void Delete(ActsBox inItem)
         {
+            // A set's own entry that RememberPrimaryIndex added for this delete is taken out again.
+            actsBoxDataStore.Cancel();
             if (actsBoxDataStore.IsDataExist(inItem) && actsBoxDataStore.Select(inItem))
             {
                 actsBoxDataStore.Remove();

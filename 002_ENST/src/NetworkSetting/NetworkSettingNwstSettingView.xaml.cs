@@ -51,11 +51,12 @@ public partial class NetworkSettingNwstSettingView : ContentView
     }
 
     /// <summary>
-    /// Opens the profile page on the chosen profile (a set's own profile is added to the list).
+    /// Opens the profile page on the chosen profile (a set's own profile is added to the list as a
+    /// new entry, which cancelling the profile page removes again).
     /// </summary>
     private void OnEditNwst(object sender, EventArgs e)
     {
-        if (NwstPicker.SelectedItem is NwstBox box && nwstBoxDataStore.Select(box))
+        if (NwstPicker.SelectedItem is NwstBox box && (nwstBoxDataStore.IsDataExist(box) ? nwstBoxDataStore.Select(box) : nwstBoxDataStore.SelectNewData(box)))
         {
             PageManager.Instance.NextPage = PageManager.PAGE_TYPE.PAGE_NWST;
             PageManager.Instance.ParentPage = PageManager.PAGE_TYPE.PAGE_NETWORK;

@@ -149,15 +149,15 @@ namespace ENST.TCPIPSetting
         {
             
             NetworkIpSetting defaultSettingData = null;
-            // Access point mode or a wireless-LAN-only transfer method offers DHCP auto (the
-            // default) and semi-auto. Every other case offers manual (the default) and auto.
+            // Access point mode or a wireless-LAN-only transfer method offers auto (the default)
+            // and manual. Every other case offers manual (the default) and auto.
             if (nwstEditingData.Wset.Ctyp == NETWORK_WIRELESS_CONNECTION_N.NETWORK_WIRELESS_CONNECTION_MICRO_AP_MANUAL || nwstEditingData.Nmtd == NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS)
             {//以下のいずれかの場合 
                 //アクセスポイント モード が有効 →自動固定
                 //無線lanのみ有効である場合 →自動固定
-                defaultSettingData = new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_AUTO);
+                defaultSettingData = new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_CLIENT);
                 this.IPv4AutoOrManualChoiceList.Add(defaultSettingData);
-                this.IPv4AutoOrManualChoiceList.Add(new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_DHCP_SERVER_MANUAL));//自動初期値手動可能
+                this.IPv4AutoOrManualChoiceList.Add(new NetworkIpSetting(NETWORK_IP_ADDRESSING_N.NETWORK_IP_ADDRESSING_MANUAL));//自動初期値手動可能
             }
             else 
             {
@@ -379,8 +379,8 @@ namespace ENST.TCPIPSetting
         /// </summary>
         public void InitIpv4DnsSetting()
         {
-            // With a manual address (MANUAL, or DHCP_SERVER_MANUAL in access-point mode) the
-            // DHCP-auto DNS option is left out. Otherwise it is offered.
+            // With a manual address (MANUAL, or a stored DHCP_SERVER_MANUAL) the DHCP-auto DNS
+            // option is left out. Otherwise it is offered.
             // The stored choice is read first: a bound picker pushes an item of the new list into
             // SelectedIPv4DNSChoice as soon as the list is replaced.
             NETWORK_DNS_SETTING_N dnss = nwstEditingData.Ipv4.Dnss;
