@@ -2,9 +2,11 @@
 // panels, MAUI's page alerts, action sheets and prompts, UIAlertView and the app's popups. Each
 // shown dialog is printed and stays open until a test (HostDialogs, HostDialog) or a line on
 // standard input answers it; an answer may also be queued for the next dialog of a kind.
+using System.Reflection;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
 
 namespace Stubs
 {
@@ -233,8 +235,9 @@ namespace Stubs
 
         /// <summary>
         /// A line typed on standard input answers the current dialog; an empty line cancels it.
-        /// A line "@Name" clicks the button named Name on the page on screen, as a user would, and
-        /// a line "?" prints what the page on screen shows.
+        /// A line "@Name" clicks the button named Name on the page on screen, as a user would, a
+        /// line "Name=value" types into the entry named Name or chooses in the picker or list named
+        /// Name, and a line "?" prints what the page on screen shows.
         /// </summary>
         internal static void ConsoleLine(string line)
         {
@@ -248,8 +251,19 @@ namespace Stubs
                 Host.InvokeAsync(() => Console.WriteLine(ClickNamedButton(line.Substring(1)) ? "[host] clicked " + line.Substring(1) : "[host] no button " + line.Substring(1)));
                 return;
             }
-            HostDialog dialog = Current;
-            if (dialog == null)
+            int equals = line.IndexOf('=');
+            if (equals > 0 && line.Take(equals).All(c => char.IsLetterOrDigit(c) || c == '_'))
+            {
+                Host.InvokeAsync(() => Console.WriteLine(SetNamedControl(line.Substring(0, equals), line.Substring(equals + 1))));
+                return;
+            }
+            HostDialog dialog;
+            try
+            {
+                // A dialog that an earlier line opens may not be up yet.
+                dialog = WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult();
+            }
+            catch (TimeoutException)
             {
                 Console.WriteLine("[dialog] none open");
                 return;
@@ -301,35 +315,117 @@ namespace Stubs
             return false;
         }
 
-        /// <summary>What a user would read on the page on screen: labels, buttons, list rows and picks.</summary>
+        /// <summary>The x:Name of each element on screen, from the name scopes of the page and its views.</summary>
+        private static Dictionary<Element, string> ScreenNames(List<Element> elements)
+        {
+            FieldInfo registered = typeof(NameScope).GetField("_names", BindingFlags.Instance | BindingFlags.NonPublic);
+            var names = new Dictionary<Element, string>();
+            foreach (Element element in elements)
+            {
+                if (NameScope.GetNameScope(element) is NameScope scope)
+                {
+                    foreach (KeyValuePair<string, object> name in (Dictionary<string, object>)registered.GetValue(scope))
+                    {
+                        if (name.Value is Element named)
+                        {
+                            names[named] = name.Key;
+                        }
+                    }
+                }
+            }
+            return names;
+        }
+
+        /// <summary>What a user would read on the page on screen: labels, buttons, entries, picks and list rows, with their x:Name.</summary>
         private static string ScreenText()
         {
             List<Element> elements = ScreenElements();
+            Dictionary<Element, string> names = ScreenNames(elements);
             var lines = new List<string> { "[screen] " + elements.FirstOrDefault()?.GetType().FullName };
             foreach (Element element in elements)
             {
+                string name = names.TryGetValue(element, out string found) ? found + ": " : "";
                 switch (element)
                 {
                     case Label label when !string.IsNullOrEmpty(label.Text):
                         lines.Add("  " + label.Text.Replace("\n", " | "));
                         break;
                     case Button button:
-                        lines.Add("  [" + button.Text + "]" + (button.IsEnabled ? "" : " (off)"));
+                        lines.Add("  [" + button.Text + "]" + (found != null ? " @" + found : "") + (button.IsEnabled ? "" : " (off)"));
+                        break;
+                    case Entry entry:
+                        lines.Add("  " + name + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text));
                         break;
                     case Picker picker:
-                        lines.Add("  <" + (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "") + ">");
+                        lines.Add("  " + name + "<" + (picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "") + ">");
+                        lines.AddRange(picker.Items.Select((item, i) => "    #" + (i + 1) + " " + item));
                         break;
                     case ListView list when list.ItemsSource != null:
+                        lines.Add("  " + name.TrimEnd());
+                        int row = 0;
                         foreach (object item in list.ItemsSource)
                         {
-                            var cell = (TextCell)list.ItemTemplate.CreateContent();
-                            cell.BindingContext = item;
-                            lines.Add("  - " + cell.Text + (item == list.SelectedItem ? " (selected)" : ""));
+                            lines.Add("    #" + ++row + " " + RowText(list, item) + (item == list.SelectedItem ? " (selected)" : ""));
                         }
                         break;
                 }
             }
             return string.Join("\n", lines);
+        }
+
+        /// <summary>A list row as shown: a text cell's text, or the texts of a view cell's labels.</summary>
+        private static string RowText(ListView list, object item)
+        {
+            var cell = (Cell)list.ItemTemplate.CreateContent();
+            cell.BindingContext = item;
+            IEnumerable<string> texts = cell is TextCell text
+                ? new[] { text.Text }
+                : HostDialog.PopupControls(((ViewCell)cell).View).OfType<Label>().Select(l => l.Text);
+            return string.Join("  ", texts.Where(t => !string.IsNullOrEmpty(t))).Replace("\n", " | ");
+        }
+
+        /// <summary>
+        /// As a user would: types value into the named entry and leaves it, or chooses the item of
+        /// the named picker, or taps the row of the named list, shown as value ("#N": the N-th).
+        /// </summary>
+        private static string SetNamedControl(string name, string value)
+        {
+            List<Element> elements = ScreenElements();
+            Dictionary<Element, string> names = ScreenNames(elements);
+            Element control = elements.FirstOrDefault(e => e is Entry or Picker or ListView && names.GetValueOrDefault(e) == name);
+            if (control == null)
+            {
+                return "[host] no entry, picker or list " + name;
+            }
+            if (!((VisualElement)control).IsEnabled)
+            {
+                return "[host] " + name + " is off";
+            }
+            if (control is Entry entry)
+            {
+                entry.Text = value;
+                ((IView)entry).IsFocused = true;
+                ((IView)entry).IsFocused = false;
+                return "[host] typed into " + name;
+            }
+            var list = control as ListView;
+            List<string> items = control is Picker picker
+                ? picker.Items.ToList()
+                : list.ItemsSource?.Cast<object>().Select(item => RowText(list, item)).ToList() ?? new List<string>();
+            int index = value.StartsWith('#') && int.TryParse(value.Substring(1), out int n) && n >= 1 && n <= items.Count ? n - 1 : items.IndexOf(value);
+            if (index < 0)
+            {
+                return "[host] " + name + " has no item " + value;
+            }
+            if (list != null)
+            {
+                list.NotifyRowTapped(index, null);
+            }
+            else
+            {
+                ((Picker)control).SelectedIndex = index;
+            }
+            return "[host] chose " + items[index] + " in " + name;
         }
 
         private static void Answer(HostDialog dialog, string answer)
