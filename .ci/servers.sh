@@ -4,12 +4,14 @@
 #   bash .ci/servers.sh start   install if missing, set up, start, print the settings
 #   bash .ci/servers.sh stop    stop the daemons started by start
 # Both are harmless to repeat. Everything generated lives in $DIR. Each start resets the test
-# user's folders to: upload/photos, upload/videos, docs (home /home/ensttest, "/" over FTP).
+# user's folders to: upload/photos, upload/videos, docs (home /home/ensttest, "/" over FTP), and
+# leaves a second SFTP user's home (/home/ensttest-empty, same password) without folders.
 set -euo pipefail
 
 DIR=${ENST_SERVERS_DIR:-/tmp/enst-servers}
 TEST_USER=ensttest
 TEST_PASS=ensttest-pass
+EMPTY_USER=ensttest-empty
 PASV_MIN=40000
 PASV_MAX=40009
 
@@ -62,6 +64,10 @@ setup_user() {
     find "${home:?}" -mindepth 1 -maxdepth 1 ! -name '.*' -exec rm -rf {} +
     mkdir -p "$home/upload/photos" "$home/upload/videos" "$home/docs"
     chown -R "$TEST_USER:$TEST_USER" "$home/upload" "$home/docs"
+    id "$EMPTY_USER" >/dev/null 2>&1 || useradd -m -s /bin/bash "$EMPTY_USER"
+    echo "$EMPTY_USER:$TEST_PASS" | chpasswd
+    home=$(getent passwd "$EMPTY_USER" | cut -d: -f6)
+    find "${home:?}" -mindepth 1 -maxdepth 1 ! -name '.*' -exec rm -rf {} +
 }
 
 setup_files() {
@@ -116,7 +122,7 @@ UsePAM no
 PasswordAuthentication yes
 KbdInteractiveAuthentication no
 PermitRootLogin no
-AllowUsers $TEST_USER
+AllowUsers $TEST_USER $EMPTY_USER
 Subsystem sftp internal-sftp
 EOF
 }

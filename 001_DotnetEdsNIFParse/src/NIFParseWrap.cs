@@ -134,14 +134,17 @@ namespace DotnetEdsNIFParse
         public extern static ErrorCode EdsCfpGetContainerData(IntPtr inRef, ContainerID inId, EdsDataType inType, UInt32 inSize, IntPtr outData);
         /// <summary>
         /// The caller chooses the size by allocating inBytes. Its length is passed as the buffer
-        /// size and the whole length is copied back.
+        /// size and, when the read succeeds, the whole length is copied back.
         /// </summary>
         public static ErrorCode EdsCfpGetContainerData(IntPtr inRef, ContainerID inId, ref Byte[] inBytes)
         {
             int size = inBytes.Length;
             IntPtr buf = Marshal.AllocHGlobal(size);
             ErrorCode ret = EdsCfpGetContainerData(inRef, inId, EdsDataType.BytesContainer, (UInt32)size, buf);
-            Marshal.Copy(buf, inBytes, 0, size);
+            if (ret == ErrorCode.EDS_ERR_OK)
+            {
+                Marshal.Copy(buf, inBytes, 0, size);
+            }
             Marshal.FreeHGlobal(buf);
             return ret;
         }
@@ -226,12 +229,16 @@ namespace DotnetEdsNIFParse
             IntPtr keyPtr = Marshal.AllocHGlobal(lenKey);
             IntPtr ivPtr = Marshal.AllocHGlobal(lenIv);
 
-            EdsCfpGetAESKey(keyPtr, ivPtr);
+            err = EdsCfpGetAESKey(keyPtr, ivPtr);
 
-            for(int i = 0; i < 16; i++)
+            // On an error the key and the IV stay all zeros.
+            if (err == ErrorCode.EDS_ERR_OK)
             {
-                key[i] = Marshal.ReadByte(keyPtr, i);
-                iv[i] = Marshal.ReadByte(ivPtr, i);
+                for(int i = 0; i < 16; i++)
+                {
+                    key[i] = Marshal.ReadByte(keyPtr, i);
+                    iv[i] = Marshal.ReadByte(ivPtr, i);
+                }
             }
 
             Marshal.FreeHGlobal(keyPtr);

@@ -339,6 +339,7 @@ namespace ENST
                                         case ContainerID.kEdsContainerID_Root_Data_Nset_Nwst:
                                             //NwstBox配列のラッパ用構造体を生成してのコンテナ作成
                                             List<NwstBox> nwsts = (List<NwstBox>)deserializeDatas[desc.id];
+                                            err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
                                             foreach (NwstBox box in nwsts)
                                             {
                                                 err = SetMainContainer(inRef, desc.id, nwsts.IndexOf(box), box);
@@ -354,6 +355,7 @@ namespace ENST
                                         case ContainerID.kEdsContainerID_Root_Data_Nset_Acts:
                                             //ActsBox配列のラッパ用構造体を生成してのコンテナ作成
                                             List<ActsBox> actsList = (List<ActsBox>)deserializeDatas[desc.id];
+                                            err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
                                             foreach (ActsBox box in actsList)
                                             {
                                                 err = SetMainContainer(inRef, desc.id, actsList.IndexOf(box), box);
@@ -381,6 +383,7 @@ namespace ENST
                         else
                         {
                             System.Console.WriteLine("Deserialize Data not contain key ( " + desc.id.ToString() + " )");
+                            err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
                         }
                     }
                 }

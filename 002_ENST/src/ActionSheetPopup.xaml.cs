@@ -109,7 +109,8 @@ public partial class ActionSheetPopup : Popup
 		{
 			if (_isBtnPressed)
 				return;
-				this.Close(button);
+			_isBtnPressed = true;
+			this.Close(button);
 		};
 
 		stackLayout.Children.Add(btn);

@@ -79,15 +79,19 @@ namespace ENST
             }
         }
 
+        /// <summary>
+        /// Files that exist but could not be read at start; SaveData leaves them as they are.
+        /// </summary>
+        private static readonly HashSet<string> unreadFiles = new HashSet<string>();
+
         private void RestoreData()
         {
-            // One catch covers all three files, so an exception in SettingData skips NwstData and
-            // ActsData, and anything already added to a store stays there.
+            // Each file has its own catch, so an exception in SettingData does not skip NwstData
+            // and ActsData, and anything already added to a store stays there.
+            FileManager fileManager = new FileManager();
+            string appDataPath = fileManager.GetUserDataPath();
             try
             {
-                FileManager fileManager = new FileManager();
-                string appDataPath = fileManager.GetUserDataPath();
-
                 // SettingData
                 RestoreOne(
                     appDataPath + "SettingData.bin",
@@ -99,7 +103,13 @@ namespace ENST
                         foreach (SettingData settingData in (SettingData[])obj)
                             DataManager.Instance.SettingDataStore.DataList.Add(settingData);
                     });
-
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+            }
+            try
+            {
                 // NwstBox
                 RestoreOne(
                     appDataPath + "NwstData.bin",
@@ -111,7 +121,13 @@ namespace ENST
                         foreach (NwstBox nwstBox in (NwstBox[])obj)
                             DataManager.Instance.NwstBoxDataStore.DataList.Add(nwstBox);
                     });
-
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+            }
+            try
+            {
                 // ActsBox
                 RestoreOne(
                     appDataPath + "ActsData.bin",
@@ -140,6 +156,8 @@ namespace ENST
             Action<object> apply)
         {
             if (!File.Exists(path)) return;
+            // Taken off the list once the file has been read and applied.
+            unreadFiles.Add(path);
 
             byte[] fileBytes = File.ReadAllBytes(path);
 
@@ -168,7 +186,7 @@ namespace ENST
             }
 
             // A null result means decryption failed; the store is left empty and the file is not
-            // touched.
+            // touched, not even by SaveData.
             if (plaintext == null) return;
 
             using var plainStream = new MemoryStream(plaintext);
@@ -183,6 +201,7 @@ namespace ENST
             plainStream.Seek(0, SeekOrigin.Begin);
             object restoredData = serializer.Deserialize(plainStream);
             apply(restoredData);
+            unreadFiles.Remove(path);
 
             // v1 で読んだファイルは v2 で書き直す。
             if (wasV1)
@@ -247,6 +266,7 @@ namespace ENST
         // 1ファイル分のシリアライズ + v2 暗号化 + 書き込み。
         private static void SaveOne(string path, Security.BinFileKind kind, Type serializeType, Func<object> getData, string debugXmlPath)
         {
+            if (unreadFiles.Contains(path)) return;
             var serializer = new System.Xml.Serialization.XmlSerializer(serializeType);
 
             byte[] plaintext;

@@ -15,9 +15,10 @@ namespace ENST
             string clipstr = "";
             if (Microsoft.Maui.ApplicationModel.DataTransfer.Clipboard.Default.HasText)
             {
-                // Result blocks the calling thread until the clipboard text has been read. If
-                // there is no text, the method returns an empty string rather than null.
-                clipstr = Microsoft.Maui.ApplicationModel.DataTransfer.Clipboard.Default.GetTextAsync().Result;
+                // The read runs on the thread pool and Result waits for it there, so a read that
+                // resumes on the calling (UI) thread cannot deadlock. If there is no text, the
+                // method returns an empty string rather than null.
+                clipstr = Task.Run(() => Microsoft.Maui.ApplicationModel.DataTransfer.Clipboard.Default.GetTextAsync()).Result;
             }
 
             return clipstr;

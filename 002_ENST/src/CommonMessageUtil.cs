@@ -148,6 +148,8 @@ namespace ENST
             }
             catch (Exception)
             {
+                // Controlled screen function recovery
+                Application.Current.MainPage.IsEnabled = true;
                 return null;
             }
         }

@@ -182,6 +182,8 @@ namespace ENST
             }
             if (index != -1)
             {
+                // Another entry selected: Cancel no longer removes anything.
+                isNewCreated = isNewCreated && index == selectedIndex;
                 selectedIndex = index;
             }
 
@@ -206,6 +208,7 @@ namespace ENST
             bool result = false;
             if (inIndex >= 0 && DataList.Count > inIndex)
             {
+                isNewCreated = isNewCreated && inIndex == selectedIndex;
                 selectedIndex = inIndex;
                 if (SelectedData != null)
                 {
@@ -247,7 +250,9 @@ namespace ENST
             if (inObject != null && IsDataExist(inObject))
             {
                 // The entry found may be another object with the same Id or content.
-                selectedIndex = dataList.IndexOf(dataList.FirstOrDefault(data => IsSameEntry(data, inObject)));
+                int index = dataList.IndexOf(dataList.FirstOrDefault(data => IsSameEntry(data, inObject)));
+                isNewCreated = isNewCreated && index == selectedIndex;
+                selectedIndex = index;
 
                 result = true;
                 if (SelectedData != null)
@@ -288,12 +293,15 @@ namespace ENST
         }
 
         /// <summary>
-        /// Marks the entry as new before selecting it, so a later Cancel removes it again.
+        /// Marks the entry as new once it is added and selected, so a later Cancel removes it again;
+        /// an entry already in the list is only selected.
         /// </summary>
         public bool SelectNewData(T inObject)
         {
-            isNewCreated = true;
-            return Select(inObject);
+            bool isNew = !IsDataExist(inObject);
+            bool result = Select(inObject);
+            isNewCreated = isNew && result;
+            return result;
         }
 
         /// <summary>

@@ -159,7 +159,8 @@ namespace ENST
         /// <returns>成功:0  失敗:負</returns>
         public int SaveToFile(string inPath)
         {
-            // Stays -1 if the file cannot be opened and becomes 0 once it is created.
+            // Stays -1 if the file cannot be opened, becomes 0 once it is created, and is -1 again if
+            // a write fails.
             int ret = -1;
             FileStream fs;
 
@@ -193,6 +194,7 @@ namespace ENST
             catch(Exception e)
             {
                 System.Console.WriteLine(e.ToString());
+                ret = -1;
             }
 
             return ret;

@@ -107,6 +107,12 @@ public class CameraTests
             Assert.Equal("R Test <Not Official Name>", await AppSession.Run(() => top.FindByName<Picker>("CameraPicker").SelectedItem is DetectCamera c ? c.Name_forDisp : null));
             Assert.True(await AppSession.Run(() => top.FindByName<Button>("CameraReadButton").IsEnabled));
             Assert.False(await AppSession.Run(() => top.FindByName<Button>("CameraWriteButton").IsEnabled));
+
+            // Switched to video mode, the listed camera leaves the list and the selection.
+            await Plug(Spec("J4C", StillOnlyModel, ";mode=video"));
+            await Result(ENST.Resources.COMMON_Msg_Error_NotSupportedVideoMode);
+            Assert.Empty(await AppSession.Run(() => CameraVm(top).DetectedCameraList));
+            Assert.False(await AppSession.Run(() => top.FindByName<Button>("CameraReadButton").IsEnabled));
         }
         finally
         {

@@ -119,6 +119,22 @@ public class FtpBrowseTests
         await AppSession.Until(() => view.FindByName<Entry>("FTPFolderPath_Entry").Text == "/docs");
     }
 
+    [Fact]
+    public async Task SftpBrowseOfAHomeWithoutFoldersDecidesOnTheUsersRoot()
+    {
+        RequireServer(22);
+        using var app = AppSession.Start();
+        FTPSettingMainView view = await OpenEditor(Sftp, "127.0.0.1", "22", passive: false, user: User + "-empty");
+
+        await AppSession.Press(view, "FTP_Refer_Button");
+        await Alert(ENST.Resources.COMMON_Msg_Warning, ENST.Resources.COMMON_Button_Yes);
+        HostDialog sheet = await Sheet("");
+        Assert.Equal(new[] { NewFolder, Up, Decide }, sheet.Buttons);
+        sheet.Press(Decide);
+
+        await AppSession.Until(() => view.FindByName<Entry>("FTPFolderPath_Entry").Text == "/");
+    }
+
     /// <summary>A port the mode does not use, no server, or an SFTP server not given as an IPv4 address.</summary>
     [Theory]
     [InlineData(Ftp, "127.0.0.1", "2121")]
@@ -153,7 +169,7 @@ public class FtpBrowseTests
     /// Opens the transfer-setting editor on a new entry as the wizard does, and types the server
     /// settings into the FTP setting view's own fields.
     /// </summary>
-    static async Task<FTPSettingMainView> OpenEditor(int mode, string server, string port, bool passive)
+    static async Task<FTPSettingMainView> OpenEditor(int mode, string server, string port, bool passive, string user = User)
     {
         await AppSession.Run(() =>
         {
@@ -172,7 +188,7 @@ public class FtpBrowseTests
             AppSession.Enter(view, "FTPServerPort_Entry", port);
             if (mode == Sftp)
             {
-                AppSession.Enter(view, "SFTPUserName_Entry", User);
+                AppSession.Enter(view, "SFTPUserName_Entry", user);
                 AppSession.Enter(view, "SFTPUserPass_Entry", Pass);
             }
             else

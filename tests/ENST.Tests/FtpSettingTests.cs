@@ -181,6 +181,24 @@ public class FtpSettingTests
     }
 
     [Fact]
+    public async Task AnUnchangedSettingIsSavedWithItsCipherAndPassword()
+    {
+        using var app = AppSession.Start();
+        var a = NetworkPage.Site("A", "a.example");
+        a.CurrentActsModeContainer.Ftpm = NETWORK_FTPS_MODE_N.NETWORK_FTPS_MODE_FTPS;
+        a.CurrentActsModeContainer.Fsfs.Fsdc = NETWORK_FTPS_DATA_N.NETWORK_FTPS_DATA_CIPHER;
+        a.CurrentActsModeContainer.Ftfs.Ftun = "user";
+        a.CurrentActsModeContainer.Ftfs.Ftup = "secret";
+        a.CurrentActsModeContainer.Ftfs.Ftfp = "/a";
+        var editor = await Editor("EditPrimary_Button", a);
+
+        await AppSession.Press(editor, "SaveButton");
+        await AppSession.Shown<NetworkSettingMainPage>();
+        ActsModeContainer saved = DataManager.Instance.ActsBoxDataStore.DataList[0].CurrentActsModeContainer;
+        Assert.Equal((NETWORK_FTPS_DATA_N.NETWORK_FTPS_DATA_CIPHER, "secret"), (saved.Fsfs.Fsdc, saved.Ftfs.Ftup));
+    }
+
+    [Fact]
     public async Task AnInheritedPasswordIsBlankedOnceAnotherFieldChanges()
     {
         using var app = AppSession.Start();

@@ -55,6 +55,9 @@ public class ModelTests
         Assert.Equal(data.NifData.DescriptionData, back.NifData.DescriptionData);
         Assert.False(back.isNotFtpData);
 
+        // A setting without profiles or sites has its bytes too.
+        Assert.Equal("EMPTY", new SettingData(new SettingData { Name = "EMPTY" }.Binary, "/tmp/empty.nif").Name);
+
         var notSetting = new SettingData(System.Text.Encoding.ASCII.GetBytes("not a setting file"), "/tmp/x.nif");
         Assert.False(notSetting.isValidData);
     }
@@ -75,6 +78,15 @@ public class ModelTests
         Assert.Equal(2, store.DataList.Count);
         store.Cancel();
         Assert.Equal(new[] { first }, store.DataList);
+        // Cancel removes no stored entry: not one a new entry duplicates, nor one selected after it.
+        store.SelectNewData(new SettingData(first.Binary));
+        store.Cancel();
+        store.SelectNewData(unsaved);
+        store.Select(first);
+        store.Cancel();
+        Assert.Equal(new[] { unsaved, first }, store.DataList);
+        store.Select(unsaved);
+        store.Remove();
 
         store.Select(first);
         SettingData replacement = Setting("C", "127.0.0.4");

@@ -99,12 +99,13 @@ public class StartTests
     }
 
     [Fact]
-    public async Task ADamagedFileLeavesTheStoreEmpty()
+    public async Task ADamagedFileLeavesTheStoreEmptyAndStaysAsItWas()
     {
         string dir = NewDir();
         using (AppSession.Start(dir))
         {
             await AppSession.Run(() => DataManager.Instance.SettingDataStore.Select(AppSession.Setting("X")));
+            await AppSession.Run(() => DataManager.Instance.NwstBoxDataStore.Select(new NwstBox { Nmme = "net" }));
         }
         string path = Path.Combine(dir, "SettingData.bin");
         byte[] bytes = File.ReadAllBytes(path);
@@ -114,6 +115,18 @@ public class StartTests
         using (AppSession.Start(dir))
         {
             Assert.Empty(await AppSession.Run(() => DataManager.Instance.SettingDataStore.DataList.ToList()));
+        }
+        Assert.Equal(bytes, File.ReadAllBytes(path));
+
+        // A file that decrypts but does not deserialize does not keep the next files from loading.
+        using (AppSession.Start(dir))
+        {
+            File.WriteAllBytes(path, await Security.BinEncryption.EncryptAsync(Security.BinFileKind.SettingData, System.Text.Encoding.UTF8.GetBytes("<not-settings/>")));
+        }
+        using (AppSession.Start(dir))
+        {
+            Assert.Empty(await AppSession.Run(() => DataManager.Instance.SettingDataStore.DataList.ToList()));
+            Assert.Equal("net", Assert.Single(await AppSession.Run(() => DataManager.Instance.NwstBoxDataStore.DataList.ToList())).Nmme);
         }
     }
 }

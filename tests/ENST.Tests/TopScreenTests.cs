@@ -130,6 +130,13 @@ public class TopScreenTests
         Assert.Equal(ENST.Resources.TopFile_Msg_FileWriteError_Permission, permission.Texts[1]);
         permission.Press(ENST.Resources.COMMON_Button_OK);
 
+        // A write that fails once the file is open (a full disk) is refused as well.
+        await AppSession.Press(fileView, "WriteToFileButton");
+        (await AppSession.Dialog()).Answer("/dev/full");
+        HostDialog full = await AppSession.Dialog();
+        Assert.Equal(ENST.Resources.TopFile_Msg_FileWriteError_Permission, full.Texts[1]);
+        full.Press(ENST.Resources.COMMON_Button_OK);
+
         byte[] bytes = File.ReadAllBytes(target);
         var copy = new SettingData(bytes[24..], target);
         Assert.True(DataBox.IsMatchBox(copy.NifData.Data, await AppSession.Run(() => DataManager.Instance.SettingDataStore.SelectedData.NifData.Data)));

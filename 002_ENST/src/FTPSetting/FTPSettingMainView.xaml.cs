@@ -425,8 +425,9 @@ public partial class FTPSettingMainView : ContentView
 
                     // In the SFTP branch this flag marks that the first listing is done. It is set
                     // there and never cleared, so the user root is taken only once, from the first
-                    // item of the first listing.
-                    if (!allowInvalidFtpsCertificateForThisConnection)
+                    // item of the first listing that has one; until then the root is the user's
+                    // home, shown as "".
+                    if (!allowInvalidFtpsCertificateForThisConnection && folderList.ItemList.Count > 0)
                     {
                         // 上位フォルダへ移動しようとした場合のために保持しておく
                         // userNameの部分まで削る

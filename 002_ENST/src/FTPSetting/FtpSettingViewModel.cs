@@ -271,12 +271,11 @@ namespace ENST.FTPSetting
         }
 
         /// <summary>
-        /// The cipher always starts at DATA_CLEAR, whatever Fsdc held. The setter writes DATA_CLEAR
-        /// into acts during construction, replacing the stored value.
+        /// The cipher starts at the value Fsdc holds.
         /// </summary>
         private void InitializeFtpsCipher()
         {
-            FtpsCipher selFsdc = new FtpsCipher(ENST.NESDKWrap.NESDK_SEARCH_VALUE_NETWORK_FTPS_DATA_CLEAR);
+            FtpsCipher selFsdc = new FtpsCipher(acts.CurrentActsModeContainer.Fsfs.Fsdc);
             SelectedFsdc = selFsdc;
         }
 
@@ -771,10 +770,12 @@ namespace ENST.FTPSetting
             {
                 isValidFTPServerPort = true;
                 acts.CurrentActsModeContainer.Ftfs.Ftsp = serverPortStr;
-                // The normalized string is written back through the property. That setter calls
-                // InvalidateInheritedPasswords, so once invalidation is enabled, a successful port
-                // check clears any password that is still inherited.
-                InputFTPServerPort = serverPortStr;
+                // A changed normalized string is written back through the property. That setter calls
+                // InvalidateInheritedPasswords, so an unchanged port keeps the inherited passwords.
+                if (serverPortStr != _inputFTPServerPort)
+                {
+                    InputFTPServerPort = serverPortStr;
+                }
             }
             else
             {
@@ -846,14 +847,17 @@ namespace ENST.FTPSetting
         public void CheckAndSetFTPProxyPortNumber()
         {
             // This works the same way as the server port check. The normalized proxy port goes
-            // into acts and back into the entry. Writing it back also runs
+            // into acts and, when changed, back into the entry. Writing it back also runs
             // InvalidateInheritedPasswords.
             string serverPortStr = NetworkCommonUtil.CheckPortNumberStr(_inputFTPProxyServerPort);
             if ((serverPortStr != null) && (acts.CurrentActsModeContainer != null))
             {
                 isValidFTPProxyServerPort = true;
                 acts.CurrentActsModeContainer.Ftfs.Fpsp = serverPortStr;
-                InputFTPProxyServerPort = serverPortStr;
+                if (serverPortStr != _inputFTPProxyServerPort)
+                {
+                    InputFTPProxyServerPort = serverPortStr;
+                }
             }
             else
             {

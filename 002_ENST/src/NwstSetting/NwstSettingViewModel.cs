@@ -72,7 +72,7 @@ namespace ENST.NwstSetting
             }
             else
             {
-                if (EditingItem?.Wset.Ctyp != null)
+                if (EditingItem?.Wset?.Ctyp != null)
                 {
                     WirelessConnectMethodChoiceList.Add(new NetworkWirelessConnection((NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N)EditingItem.Wset.Ctyp));
                 }
@@ -83,18 +83,18 @@ namespace ENST.NwstSetting
                 }
             }
 
-            // The last entry equal to the stored type wins; with no match the first choice is
-            // taken, so the list must not be empty here.
+            // The last entry equal to the stored type wins; with no match the first choice, if
+            // any, is taken.
             var bMatch = false;
             foreach (NetworkWirelessConnection wirelessConnectionMethod in WirelessConnectMethodChoiceList)
             {
-                if (wirelessConnectionMethod.Value == EditingItem?.Wset.Ctyp)
+                if (wirelessConnectionMethod.Value == EditingItem?.Wset?.Ctyp)
                 {
                     SelectedWirelessConnectMethodChoice = wirelessConnectionMethod;
                     bMatch = true;
                 }
             }
-            if (!bMatch)
+            if (!bMatch && WirelessConnectMethodChoiceList.Count > 0)
                 SelectedWirelessConnectMethodChoice = WirelessConnectMethodChoiceList[0];
         }
 
@@ -142,7 +142,7 @@ namespace ENST.NwstSetting
                     }
                     // Camera AP offers all three interfaces, server download offers Ethernet and
                     // the bonded pair, and infrastructure offers wireless only. Any other mode
-                    // leaves the list as it was.
+                    // (FTP among them) offers all three, as a setting without such sites does.
                     switch (targetActsBox.Mode)
                     {
                         case NIFParseWrap.NETWORK_COMMUNICATION_MODE_N.NETWORK_COMMUNICATION_MODE_CAMERA_AP:
@@ -161,6 +161,10 @@ namespace ENST.NwstSetting
                             networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS));
                             break;
                         default:
+                            networkInterfaceList = new List<NetworkInterface>();
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_BUILT_IN_WIRELESS));
+                            networkInterfaceList.Add(new NetworkInterface(NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_ETHER_WIRELESS_BONDING));
                             break;
                     }
                 }

@@ -516,8 +516,8 @@ namespace ENST.Top
                         isExist = true;
 
                         // Reference comparison. The selection carries over to the fresh
-                        // DetectCamera of the same name.
-                        if (tmpCamera == _SelectedCamera)
+                        // DetectCamera of the same name, if it is listed.
+                        if (tmpCamera == _SelectedCamera && newList.Contains(addedCamera))
                         {
                             newSelectedCamera = addedCamera;
                         }
@@ -573,16 +573,13 @@ namespace ENST.Top
                 // Assigning through the property raises the change notification even when the
                 // content is unchanged.
                 DetectedCameraList = newList;
-                // The first listed camera is chosen only when nothing is selected. An existing
-                // selection whose name is no longer detected stays as it is.
-                if (_SelectedCamera == null && newList.Count > 0)
+                // The first listed camera is chosen when the selection is not listed any more (or
+                // nothing was selected); with no camera listed nothing is selected.
+                if (newSelectedCamera == null && newList.Count > 0)
                 {
                     newSelectedCamera = newList[0];
                 }
-                if (newSelectedCamera != null)
-                {
-                    SelectedCameraItem = newSelectedCamera;
-                }
+                SelectedCameraItem = newSelectedCamera;
             }
         }
 

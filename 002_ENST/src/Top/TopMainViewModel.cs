@@ -89,7 +89,7 @@ namespace ENST.Top
 
                                     items[j].NifData.Data.Nset.SnmeSubName = newStr;
                                 }
-                                else
+                                else if (items[j].NifData?.Data?.Nset != null)
                                 {
                                     items[j].NifData.Data.Nset.SnmeSubName = tmpStr + "~(" + seqNo.ToString() + ")~";
                                     seqNo++;
