@@ -132,7 +132,7 @@ namespace ENST.NetworkSetting
         private bool SelectForEdit(ActsBox inBox)
         {
             actsBoxDataStore.Cancel();
-            return inBox != null && (actsBoxDataStore.IsDataExist(inBox) ? actsBoxDataStore.Select(inBox) : actsBoxDataStore.SelectNewData(inBox));
+            return inBox != null && actsBoxDataStore.SelectNewData(inBox);
         }
 
         /// <summary>

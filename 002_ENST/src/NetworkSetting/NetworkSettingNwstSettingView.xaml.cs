@@ -56,7 +56,7 @@ public partial class NetworkSettingNwstSettingView : ContentView
     /// </summary>
     private void OnEditNwst(object sender, EventArgs e)
     {
-        if (NwstPicker.SelectedItem is NwstBox box && (nwstBoxDataStore.IsDataExist(box) ? nwstBoxDataStore.Select(box) : nwstBoxDataStore.SelectNewData(box)))
+        if (NwstPicker.SelectedItem is NwstBox box && nwstBoxDataStore.SelectNewData(box))
         {
             PageManager.Instance.NextPage = PageManager.PAGE_TYPE.PAGE_NWST;
             PageManager.Instance.ParentPage = PageManager.PAGE_TYPE.PAGE_NETWORK;
