@@ -1,5 +1,5 @@
 /* Stand-in for EdsNIFParse.framework/EdsNIFParse, the native setting-file parser that
- * 001_DotnetEdsNIFParse/src/NIFParseWrap.cs P/Invokes (the real library is not to be had).
+ * DotnetEdsNIFParse/src/NIFParseWrap.cs P/Invokes (the real library is not to be had).
  * It keeps a tree of ref-counted containers whose shapes are fixed by the table below, writes the
  * tree as bytes of its own format, parses such bytes back, and gives an AES key/IV of its own.
  * A ref handed out by a Create or Get call carries one reference for the caller (EdsCfpRelease

@@ -1,4 +1,4 @@
-/* Stand-in for libgetssid_corewlan.dylib, the helper library that 002_ENST/src/WifiConnection.cs
+/* Stand-in for libgetssid_corewlan.dylib, the helper library that ENST/src/WifiConnection.cs
  * loads to list the nearby Wi-Fi networks, and for the radio behind it. The networks "in range"
  * are the ones the environment variable ENST_SIM_WIFI names, separated by ';' (for example
  * "Home;Office 2F"); it is read at each scan.
