@@ -53,7 +53,7 @@ namespace DotnetEdsNIFParse
         public extern static ErrorCode EdsCfpReflectProperty(IntPtr inRef);
 
         [DllImport(IMPORT_LIB, EntryPoint = "EdsCfpSerialize")]
-        public extern static ErrorCode EdsCfpSerialize(IntPtr inRef, IntPtr outRef, Int32 inSize);
+        public extern static ErrorCode EdsCfpSerialize(IntPtr inRef, IntPtr outBuffer, Int32 inSize);
         [DllImport(IMPORT_LIB, EntryPoint = "EdsCfpGetSerializeSize")]
         public extern static ErrorCode EdsCfpGetSerializeSize(IntPtr inRef, out Int32 outSize);
         /// <summary>
@@ -93,7 +93,7 @@ namespace DotnetEdsNIFParse
         [DllImport(IMPORT_LIB, EntryPoint = "EdsCfpGetContainerDescCount")]
         public extern static ErrorCode EdsCfpGetContainerDescCount(IntPtr inRef, out int outNum);
         [DllImport(IMPORT_LIB, EntryPoint = "EdsCfpGetContainerDesc")]
-        public extern static ErrorCode EdsCfpGetContainerDesc(IntPtr inRef, UInt32 inSize, IntPtr outRef);
+        public extern static ErrorCode EdsCfpGetContainerDesc(IntPtr inRef, UInt32 inSize, IntPtr outBuffer);
         /// <summary>
         /// inNums must match the count the native side will write, normally taken from
         /// EdsCfpGetContainerDescCount. The buffer size is descSize * inNums. For example, 3
@@ -215,8 +215,8 @@ namespace DotnetEdsNIFParse
         [DllImport(IMPORT_LIB, EntryPoint = "EdsCfpGetAESKey")]
         public extern static ErrorCode EdsCfpGetAESKey(IntPtr outKey, IntPtr outIv);
         /// <summary>
-        /// Both the key and the IV are fixed at 16 bytes. The loop bound of 16 relies on lenKey and
-        /// lenIv both being 16.
+        /// Both the key and the IV are fixed at 16 bytes. The loop bound lenKey relies on lenIv being
+        /// the same length.
         /// </summary>
         public static ErrorCode GetAESKey(out Byte[] key, out Byte[] iv)
         {
@@ -234,7 +234,7 @@ namespace DotnetEdsNIFParse
             // On an error the key and the IV stay all zeros.
             if (err == ErrorCode.EDS_ERR_OK)
             {
-                for(int i = 0; i < 16; i++)
+                for(int i = 0; i < lenKey; i++)
                 {
                     key[i] = Marshal.ReadByte(keyPtr, i);
                     iv[i] = Marshal.ReadByte(ivPtr, i);
@@ -256,7 +256,7 @@ namespace DotnetEdsNIFParse
         public enum ErrorCode
         {
             EDS_ERR_OK = 0,
-            EDS_ERR_TYPE_MISMATCH = unchecked((int)0x0000FF01),
+            EDS_ERR_TYPE_MISMATCH = 0x0000FF01,
             EDS_ERR_SIZE,
             EDS_ERR_EMPTY,
             EDS_ERR_TYPE_MISMATCH_1,
@@ -276,25 +276,25 @@ namespace DotnetEdsNIFParse
             /// This is the initial value in GetContainerDesc, so an error result there can be told
             /// apart from EDS_ERR_OK.
             /// </summary>
-            EDS_ERR_CODE_ = unchecked((int)0x0000FFFF),
+            EDS_ERR_CODE_ = 0x0000FFFF,
 
             /// <summary>
             /// Each domain value is a single bit above the low 16 bits, so none of them overlaps a
             /// code in the 0x0000 to 0xFFFF range.
             /// </summary>
-            EDS_ERR_DOMAIN_ = unchecked((int)0x00010000),
-            EDS_ERR_DOMAIN_ReadUInt32 = unchecked((int)0x00020000),
-            EDS_ERR_DOMAIN_ReadUInt64 = unchecked((int)0x00040000),
-            EDS_ERR_DOMAIN_ReadBytes = unchecked((int)0x00080000),
-            EDS_ERR_DOMAIN_Deserialize = unchecked((int)0x00100000),
-            EDS_ERR_DOMAIN_CEdsContainer_HEAD = unchecked((int)0x00200000),
-            EDS_ERR_DOMAIN_CEdsContainer_DATA = unchecked((int)0x00400000),
-            EDS_ERR_DOMAIN_CEdsContainer_NWST = unchecked((int)0x00800000),
-            EDS_ERR_DOMAIN_CEdsContainer_WSET = unchecked((int)0x01000000),
-            EDS_ERR_DOMAIN_CEdsContainer_NSET = unchecked((int)0x02000000),
-            EDS_ERR_DOMAIN_CEdsContainer_ACTS = unchecked((int)0x04000000),
-            EDS_ERR_DOMAIN_CEdsContainer = unchecked((int)0x08000000),
-            EDS_ERR_DOMAIN_CEdsParse = unchecked((int)0x10000000),
+            EDS_ERR_DOMAIN_ = 0x00010000,
+            EDS_ERR_DOMAIN_ReadUInt32 = 0x00020000,
+            EDS_ERR_DOMAIN_ReadUInt64 = 0x00040000,
+            EDS_ERR_DOMAIN_ReadBytes = 0x00080000,
+            EDS_ERR_DOMAIN_Deserialize = 0x00100000,
+            EDS_ERR_DOMAIN_CEdsContainer_HEAD = 0x00200000,
+            EDS_ERR_DOMAIN_CEdsContainer_DATA = 0x00400000,
+            EDS_ERR_DOMAIN_CEdsContainer_NWST = 0x00800000,
+            EDS_ERR_DOMAIN_CEdsContainer_WSET = 0x01000000,
+            EDS_ERR_DOMAIN_CEdsContainer_NSET = 0x02000000,
+            EDS_ERR_DOMAIN_CEdsContainer_ACTS = 0x04000000,
+            EDS_ERR_DOMAIN_CEdsContainer = 0x08000000,
+            EDS_ERR_DOMAIN_CEdsParse = 0x10000000,
         }
 
         /// <summary>

@@ -107,18 +107,18 @@ namespace ENST
         public byte[] EncodeHeader()
         {
             //Size Block
-            byte[] ssb = BitConverter.GetBytes(size);
+            byte[] sizeBytes = BitConverter.GetBytes(size);
 
-            byte[] bytes = Encoding.ASCII.GetBytes(type);  // Bagタイプを文字列からBye配列に変換
+            byte[] typeBytes = Encoding.ASCII.GetBytes(type);  // Bagタイプを文字列からBye配列に変換
 
             //Size BlockとBag Type
-            byte[] sss = ssb.Concat(bytes).ToArray();
+            byte[] sizeAndType = sizeBytes.Concat(typeBytes).ToArray();
 
             //Byteが8-自身のBag type(文字列)の分欠落しているので、NULL文字で足す
-            byte[] idtb = new byte[8 - bytes.Length];
+            byte[] padding = new byte[8 - typeBytes.Length];
 
             //サイズとBag type長8になるようNULLコードをあわす
-            return sss.Concat(idtb).ToArray();
+            return sizeAndType.Concat(padding).ToArray();
         }
 
         /// <summary>
@@ -218,23 +218,23 @@ namespace ENST
             //戻り値格納用
             NIFParseWrap.ErrorCode err;
 
-            int size;
+            int descCount;
 
             //内部の総要素数を取得する;以下、読み出し時に内部数が0の場合はスルーする
-            err = NIFParseWrap.EdsCfpGetContainerDescCount(inRef, out size);
+            err = NIFParseWrap.EdsCfpGetContainerDescCount(inRef, out descCount);
 
 #if DEBUG
-            System.Console.WriteLine(err.ToString() + ":EdsCfpGetContainerDescCount:" + size.ToString());
+            System.Console.WriteLine(err.ToString() + ":EdsCfpGetContainerDescCount:" + descCount.ToString());
 #endif
 
-            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && size != 0)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && descCount != 0)
             {
 
                 //内部構造情報を格納する配列
                 NIFParseWrap.EdsContainerDesc[] descs;
 
                 //シリアライズ対象（メインコンテナ）に含まれる各要素に対し、該当データがあるか走査し、当該データがあれば格納する
-                err = NIFParseWrap.GetContainerDesc(inRef, size, out descs);
+                err = NIFParseWrap.GetContainerDesc(inRef, descCount, out descs);
 
 #if DEBUG
                 System.Console.WriteLine(err.ToString() + ":GetContainerDesc:" + descs.Length.ToString());
@@ -406,7 +406,7 @@ namespace ENST
         /// <returns>エラー情報</returns>
         protected NIFParseWrap.ErrorCode SetMainContainer(nint inRef, NIFParseWrap.ContainerID inId, AbsBox inBox, NIFParseWrap.ContainerID subId)
         {
-            NIFParseWrap.ErrorCode err = 0;
+            NIFParseWrap.ErrorCode err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
 
             if (inBox != null)
             {
@@ -463,7 +463,7 @@ namespace ENST
         /// <returns>エラー情報</returns>
         protected NIFParseWrap.ErrorCode SetMainContainer(nint inRef, NIFParseWrap.ContainerID inId, int inIndex, AbsBox inBox)
         {
-            NIFParseWrap.ErrorCode err = 0;
+            NIFParseWrap.ErrorCode err = NIFParseWrap.ErrorCode.EDS_ERR_OK;
 
             if (inBox != null)
             {
@@ -504,18 +504,18 @@ namespace ENST
             //戻り値格納用
             NIFParseWrap.ErrorCode err;
 
-            int num;
+            int descCount;
 
             //内部の総要素数を取得する;以下、読み出し時に内部数が0の場合はスルーする
-            err = NIFParseWrap.EdsCfpGetContainerDescCount(inRef, out num);
+            err = NIFParseWrap.EdsCfpGetContainerDescCount(inRef, out descCount);
 
-            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && num != 0)
+            if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK && descCount != 0)
             {
                 //内部構造情報を格納する配列
                 NIFParseWrap.EdsContainerDesc[] descs;
 
                 //シリアライズ対象（メインコンテナ）に含まれる各要素に対し、該当データがあるか走査し、当該データがあれば格納する
-                err = NIFParseWrap.GetContainerDesc(inRef, num, out descs);
+                err = NIFParseWrap.GetContainerDesc(inRef, descCount, out descs);
 
                 if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                 {
@@ -550,12 +550,10 @@ namespace ENST
 
                                 if (err == NIFParseWrap.ErrorCode.EDS_ERR_OK)
                                 {
-                                    DataManager manager = DataManager.Instance;
-
                                     //Read後に保存対象となるメモリ内部通信設定情報のNsetBoxについては、データを保持しておく
                                     if(GetType() != typeof(ActsBox) && GetType() != typeof(NwstBox) && GetType() == typeof(NsetBox))
                                     {
-                                        manager.SavedNset = this as NsetBox;
+                                        DataManager.Instance.SavedNset = this as NsetBox;
                                     }
                                 }
                                 break;
@@ -891,24 +889,25 @@ namespace ENST
         /// <returns>データ情報</returns>
         protected object GetDeserializedData(NIFParseWrap.ContainerID inId, Type inType)
         {
-            object outData = null, tmp = null;
+            object outData = null;
+            Dictionary<NIFParseWrap.ContainerID, object> datas = null;
 
             if(modifiedDatas.ContainsKey(inId))
             {
-                tmp = modifiedDatas;
+                datas = modifiedDatas;
             }
             else if(deserializeDatas.ContainsKey(inId))
             {
-                tmp = deserializeDatas;
+                datas = deserializeDatas;
             }
 
-            if(tmp != null)
+            if(datas != null)
             {
-                lock (tmp)
+                lock (datas)
                 {
-                    if (((Dictionary<NIFParseWrap.ContainerID, object>)tmp).ContainsKey(inId))
+                    if (datas.ContainsKey(inId))
                     {
-                        outData = ((Dictionary<NIFParseWrap.ContainerID, object>)tmp)[inId];
+                        outData = datas[inId];
 
                         //取り出してきたデータが指定した型と合致していなければここで確定でNullをいれる
                         if (outData != null && outData.GetType() != inType)
@@ -994,11 +993,7 @@ namespace ENST
         /// <returns>データ情報</returns>
         protected byte[] GetBytesData(NIFParseWrap.ContainerID inId)
         {
-            byte[] outData;
-
-            outData = (byte[])GetDeserializedData(inId, typeof(byte[]));
-
-            return outData;
+            return (byte[])GetDeserializedData(inId, typeof(byte[]));
         }
 
         /// <summary>

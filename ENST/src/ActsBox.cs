@@ -304,7 +304,7 @@ namespace ENST
 
         public SffsBox()
         {
-            SetNewData(ContainerID.kEdsDataID_Sffs_sfvr, 2u);
+            SetNewData(ContainerID.kEdsDataID_Sffs_sfvr, (uint)NETWORK_SFTP_SSH_VERSION_N.NETWORK_SFTP_SSH_VERSION_2);
             SetNewData(ContainerID.kEdsDataID_Sffs_sfun, "");
             SetNewData(ContainerID.kEdsDataID_Sffs_sfpw, "");
         }

@@ -12,7 +12,7 @@ namespace ENST
         public NsetBox()
         {
             SetNewData(ContainerID.kEdsDataID_Nset_snme, "");
-            SetNewData(ContainerID.kEdsDataID_Nset_smtd, 0u);
+            SetNewData(ContainerID.kEdsDataID_Nset_smtd, (uint)NETWORK_AVAILABLE_TRANS_METHOD_N.NETWORK_AVAILABLE_TRANS_METHOD_INVALID);
             SetNewData(ContainerID.kEdsDataID_Nset_nwnm, 0u);
             SetNewData(ContainerID.kEdsDataID_Nset_acnm, 0u);
             SetNewData(ContainerID.kEdsDataID_Nset_dbga, 0u);

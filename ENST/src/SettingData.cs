@@ -330,11 +330,7 @@ namespace ENST
                     return "";
                 }
 
-                var str = new StringBuilder();
-
-                str.Append(this.data.DescriptionTag);
-
-                return str.ToString();
+                return this.data.DescriptionTag;
             }
         }
 
@@ -351,11 +347,7 @@ namespace ENST
                     return "";
                 }
 
-                var str = new StringBuilder();
-
-                str.Append(this.data.DescriptionData);
-
-                return str.ToString();
+                return this.data.DescriptionData;
             }
         }
 
