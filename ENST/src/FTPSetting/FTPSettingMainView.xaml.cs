@@ -203,13 +203,13 @@ public partial class FTPSettingMainView : ContentView
 
                     // フォルダを選択するダイアログを表示
                     // 決定ボタン以外は、フォルダ名を表示する
-                    string selectedPath = ENST.Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
+                    string title = ENST.Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
 
                     string result = "";
 
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        result = await CommonMessageUtil.DisplayActionSheetDialog(selectedPath, ENST.Resources.COMMON_Button_Decide, ENST.Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
+                        result = await CommonMessageUtil.DisplayActionSheetDialog(title, ENST.Resources.COMMON_Button_Decide, ENST.Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
                     });
 
                     // キャンセルは対象外
@@ -391,7 +391,7 @@ public partial class FTPSettingMainView : ContentView
                 }
 
                 // パスを保持する変数
-                bool allowInvalidFtpsCertificateForThisConnection = false;
+                bool userRootPathTaken = false;
                 string searchPath = "";
                 string userRootPath = "";
 
@@ -423,11 +423,10 @@ public partial class FTPSettingMainView : ContentView
                         return;
                     }
 
-                    // In the SFTP branch this flag marks that the first listing is done. It is set
-                    // there and never cleared, so the user root is taken only once, from the first
-                    // item of the first listing that has one; until then the root is the user's
-                    // home, shown as "".
-                    if (!allowInvalidFtpsCertificateForThisConnection && folderList.ItemList.Count > 0)
+                    // userRootPathTaken is set here and never cleared, so the user root is taken
+                    // only once, from the first item of the first listing that has one; until then
+                    // the root is the user's home, shown as "".
+                    if (!userRootPathTaken && folderList.ItemList.Count > 0)
                     {
                         // 上位フォルダへ移動しようとした場合のために保持しておく
                         // userNameの部分まで削る
@@ -436,7 +435,7 @@ public partial class FTPSettingMainView : ContentView
 
                         // serchPathに大項目のフォルダ名を保持する
                         searchPath = userRootPath;
-                        allowInvalidFtpsCertificateForThisConnection = true;
+                        userRootPathTaken = true;
                     }
 
                     // 項目名からパス部分を削除して、項目名だけにする
@@ -445,11 +444,11 @@ public partial class FTPSettingMainView : ContentView
                     // cut off. For example, with searchPath "/home/u" (length 7), "/home/u/docs"
                     // becomes "docs" after removing 8 characters.
                     int removeLength = searchPath.Length;
-                    foreach (string t in from item in folderList.ItemList
+                    foreach (string folderName in from item in folderList.ItemList
                                          let removed = item.Remove(0, removeLength + 1)
                                          select removed)
                     {
-                        dest.Add(t);
+                        dest.Add(folderName);
                     }
 
                     // 書き直し
@@ -459,13 +458,13 @@ public partial class FTPSettingMainView : ContentView
                     folderList.ItemList.Add("<" + ENST.Resources.FTPSetting_Select_CreateNewFolder + ">");
 
                     // フォルダを選択するダイアログを表示
-                    string selectedPath = ENST.Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
+                    string title = ENST.Resources.FTPSetting_Msg_SelectingFolder + "\n [" + searchPath + "]";
 
                     string result = "";
 
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        result = await CommonMessageUtil.DisplayActionSheetDialog(selectedPath, ENST.Resources.COMMON_Button_Decide, ENST.Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
+                        result = await CommonMessageUtil.DisplayActionSheetDialog(title, ENST.Resources.COMMON_Button_Decide, ENST.Resources.COMMON_Button_UpFolder, folderList.ItemList.ToArray());
                     });
 
                     // キャンセルは対象外
@@ -581,13 +580,11 @@ public partial class FTPSettingMainView : ContentView
     {
         return MainThread.InvokeOnMainThreadAsync(async () =>
         {
-            bool confirmed = await CommonMessageUtil.DisplayAlertDialog(
+            return await CommonMessageUtil.DisplayAlertDialog(
                 ENST.Resources.COMMON_Msg_Warning,
                 ENST.Resources.FTPSetting_Msg_FtpsTrustOverrideConfirm,
                 ENST.Resources.COMMON_Button_Yes,
                 ENST.Resources.COMMON_Button_No);
-
-            return confirmed;
         });
     }
 
@@ -597,13 +594,11 @@ public partial class FTPSettingMainView : ContentView
         {
             // 3/4 不正ホスト警告modalはHTML/MAUI UI構造制約で大きなUI置き換え等は行わず、MAUIのDisplayAlert等で対応する
             string hostKeyMessage = CreateSftpHostKeyMessage(hostKeyInfo);
-            bool confirmed = await CommonMessageUtil.DisplayAlertDialog(
+            return await CommonMessageUtil.DisplayAlertDialog(
                 ENST.Resources.COMMON_Msg_Warning,
                 hostKeyMessage,
                 ENST.Resources.COMMON_Button_Yes,
                 ENST.Resources.COMMON_Button_No);
-
-            return confirmed;
         });
     }
 
@@ -667,16 +662,14 @@ public partial class FTPSettingMainView : ContentView
     {
         // ファイルパス取得
         FileManager fileManager = new FileManager();
-        string result = "";
 
         FileManager.FMReturn filepathresult = await fileManager.FilepathForCert(null);
 
         switch (filepathresult.error.ErrorCode)
         {
             case ENSTError.ERROR_CODE.ENST_ERROR_OK:
-                result = filepathresult.selectedPath;
                 // 選択結果反映
-                vm.CertFilePath = result;
+                vm.CertFilePath = filepathresult.selectedPath;
                 break;
             case ENSTError.ERROR_CODE.ENST_ERROR_FILE_CANCEL:
                 break;

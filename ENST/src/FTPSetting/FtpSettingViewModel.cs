@@ -26,9 +26,9 @@ namespace ENST.FTPSetting
         /// </summary>
         protected void NotifyPropertyChanged(string inName)
         {
-            PropertyChangedEventArgs e1 = new PropertyChangedEventArgs(inName);
+            PropertyChangedEventArgs e = new PropertyChangedEventArgs(inName);
             if (PropertyChanged != null)
-                PropertyChanged(this, e1);
+                PropertyChanged(this, e);
         }
 
         ActsBox acts;
@@ -275,8 +275,7 @@ namespace ENST.FTPSetting
         /// </summary>
         private void InitializeFtpsCipher()
         {
-            FtpsCipher selFsdc = new FtpsCipher(acts.CurrentActsModeContainer.Fsfs.Fsdc);
-            SelectedFsdc = selFsdc;
+            SelectedFsdc = new FtpsCipher(acts.CurrentActsModeContainer.Fsfs.Fsdc);
         }
 
         private ActsBox _PrimarySelectedItem = null;
@@ -849,14 +848,14 @@ namespace ENST.FTPSetting
             // This works the same way as the server port check. The normalized proxy port goes
             // into acts and, when changed, back into the entry. Writing it back also runs
             // InvalidateInheritedPasswords.
-            string serverPortStr = NetworkCommonUtil.CheckPortNumberStr(_inputFTPProxyServerPort);
-            if ((serverPortStr != null) && (acts.CurrentActsModeContainer != null))
+            string proxyPortStr = NetworkCommonUtil.CheckPortNumberStr(_inputFTPProxyServerPort);
+            if ((proxyPortStr != null) && (acts.CurrentActsModeContainer != null))
             {
                 isValidFTPProxyServerPort = true;
-                acts.CurrentActsModeContainer.Ftfs.Fpsp = serverPortStr;
-                if (serverPortStr != _inputFTPProxyServerPort)
+                acts.CurrentActsModeContainer.Ftfs.Fpsp = proxyPortStr;
+                if (proxyPortStr != _inputFTPProxyServerPort)
                 {
-                    InputFTPProxyServerPort = serverPortStr;
+                    InputFTPProxyServerPort = proxyPortStr;
                 }
             }
             else

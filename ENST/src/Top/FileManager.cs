@@ -62,8 +62,7 @@ namespace ENST.Top
 
             if (data.Binary != null)
             {
-                string path = data.Path;
-                error = (await fm.FilepathForWrite(path, data)).error;
+                error = (await fm.FilepathForWrite(data.Path, data)).error;
             }
             return error;
         }
