@@ -48,7 +48,7 @@ namespace ENST.NwstSetting
             // values while it is null.
             InitializeEntry();
             InitializeErrMsg();
-            InitializeConectMethodList();
+            InitializeConnectMethodList();
             InitializeNetworkInterfaceList();
         }
 
@@ -61,7 +61,7 @@ namespace ENST.NwstSetting
             // Starts valid so no error message shows before the first CheckData.
             isValidNwstName = true;
         }
-        void InitializeConectMethodList()
+        void InitializeConnectMethodList()
         {
             // A new profile may pick infrastructure or camera AP; an existing profile is offered
             // only its stored type.
@@ -74,12 +74,12 @@ namespace ENST.NwstSetting
             {
                 if (EditingItem?.Wset?.Ctyp != null)
                 {
-                    WirelessConnectMethodChoiceList.Add(new NetworkWirelessConnection((NIFParseWrap.NETWORK_WIRELESS_CONNECTION_N)EditingItem.Wset.Ctyp));
+                    WirelessConnectMethodChoiceList.Add(new NetworkWirelessConnection(EditingItem.Wset.Ctyp));
                 }
                 else
                 {
                     
-                    Console.WriteLine("Error @InitializeConectMethodList");
+                    Console.WriteLine("Error @InitializeConnectMethodList");
                 }
             }
 
@@ -105,20 +105,20 @@ namespace ENST.NwstSetting
         private void InitializeNetworkInterfaceList()
         {
             UpdateNetworkInterfaceList();
-            NetworkInterface If = null;
+            NetworkInterface matchedInterface = null;
             if (EditingItem != null)
             {
                 foreach (var v in networkInterfaceList)
                 {
                     if (v.Value == EditingItem.Nmtd)
                     {
-                        If = v;
+                        matchedInterface = v;
                         break;
                     }
                 }
-                if (If == null)
-                    If = networkInterfaceList[0];
-                SelectedIF = If;
+                if (matchedInterface == null)
+                    matchedInterface = networkInterfaceList[0];
+                SelectedIF = matchedInterface;
             }
         }
 
@@ -182,7 +182,7 @@ namespace ENST.NwstSetting
                 networkInterfaceList = new List<NetworkInterface>();
                 if (EditingItem?.Nmtd != null)
                 {
-                    networkInterfaceList.Add(new NetworkInterface((NIFParseWrap.NETWORK_AVAILABLE_TRANS_METHOD_N)EditingItem.Nmtd));
+                    networkInterfaceList.Add(new NetworkInterface(EditingItem.Nmtd));
                 }
                 else
                 {
@@ -240,9 +240,9 @@ namespace ENST.NwstSetting
         /// <summary>
         /// Set by the caller; read only by CheckData.
         /// </summary>
-        public void SetWirelessSettingFlag(bool flag)
+        public void SetWirelessSettingFlag(bool isNotSet)
         {
-            isWirelessSettingNotSet = flag;
+            isWirelessSettingNotSet = isNotSet;
         }
 
         //NetworkInterface
@@ -306,7 +306,6 @@ namespace ENST.NwstSetting
         /// </summary>
         public void ReloadItem()
         {
-            var targetNwstBox = DataManager.Instance.EditingNwst;
             EditingItem = DataManager.Instance.EditingNwst;
             NotifyPropertyChanged("EditingItem");
         }

@@ -162,13 +162,13 @@ public partial class WirelessLANSettingMainView : ContentView
         }
         else
         {
-            bool nw_result = false;
+            bool isRetry = false;
             // When the scan returns no SSIDs, the alert shows the scanner's last status message
             // and offers retry or close. Only a true result, meaning retry, rescans.
             string alertMessage = wifi.LastScanStatusMessage;
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
-                nw_result = await CommonMessageUtil.DisplayAlertDialog(
+                isRetry = await CommonMessageUtil.DisplayAlertDialog(
                     ENST.Resources.WirelessLANSetting_Msg_NearSSID,
                     alertMessage,
                     ENST.Resources.COMMON_Button_SearchRetry,
@@ -176,7 +176,7 @@ public partial class WirelessLANSettingMainView : ContentView
                 );
             });
 
-            if (nw_result)
+            if (isRetry)
             {
                 await Task.Delay(50);
                 OnSearchSSID(sender, e);
@@ -335,17 +335,17 @@ public partial class WirelessLANSettingMainView : ContentView
      */
     private void Entry_Unfocused(object? sender, FocusEventArgs e)
     {
-        var Entry_View = (Entry)sender;
+        var entry = (Entry)sender;
         // A null sender returns without doing anything.
-        if (Entry_View == null) return;
+        if (entry == null) return;
 
         // The two entries share this handler and are told apart by StyleId. The SSID and password
         // are checked and stored only when their entry loses focus.
-        if (Entry_View.StyleId.Equals(this.SSID_Entry.StyleId))
+        if (entry.StyleId.Equals(this.SSID_Entry.StyleId))
         {
             wirelessLanSettingViewModel.CheckAndSetSSID();
         }
-        else if (Entry_View.StyleId.Equals(this.Pass_Entry.StyleId))
+        else if (entry.StyleId.Equals(this.Pass_Entry.StyleId))
         {
             wirelessLanSettingViewModel.CheckAndSetPass();
         }

@@ -312,7 +312,7 @@ namespace ENST.WirelessLANSetting
                 }
                 else
                 {
-                    wnab.Ekct = key.Length == 64 ? NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_HEX_64 : NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_ASCII_8_TO_63;
+                    wnab.Ekct = key.Length == NetworkCommonUtil.TKIP_AES_HEX_PASS_LENGTH_64 ? NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_HEX_64 : NETWORK_KEY_CHAR_TYPE_N.NETWORK_KEY_CHAR_TYPE_ASCII_8_TO_63;
                 }
             }
             NotifyPropertyChanged(nameof(PassKeyInvalidMessage));
