@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using com.canon.eos;
+using com.canon.eos.EDSDK;
 using Microsoft.Maui.Controls;
 namespace ENST
 {
@@ -54,7 +55,7 @@ namespace ENST
             get
             {
                 String name = "";
-                String isSelect = (_isSelect) ? "◆" : "  ";
+                String selectMark = (_isSelect) ? "◆" : "  ";
 
 		        string prefix = " SET" + _Index + " : ";
 				if (_isValid) {
@@ -65,7 +66,7 @@ namespace ENST
 					name = ENST.Resources.CameraWftDatas_Label_SettingNone;
 				}
 
-                return isSelect + prefix + name;
+                return selectMark + prefix + name;
             }
         }
 
@@ -152,7 +153,7 @@ namespace ENST
             int i = 1;
             foreach (WftCameraData data in inList)
             {
-                bool isSelect = (i == currentSelectDataNum) ? true : false;
+                bool isSelect = (i == currentSelectDataNum);
                 String actMode = "", netMode = "";
                 if (!data.ActMode1.Equals(""))
                 {
@@ -272,7 +273,6 @@ namespace ENST
             ErrorWftDataAction error = ErrorWftDataAction.Unknown;
             if(_SelectedItem != null)
             {
-                int select_no = _SelectedItem.Index;
                 if (!_SelectedItem.IsValid)
                 {
                     error = ErrorWftDataAction.InValid;
@@ -320,8 +320,7 @@ namespace ENST
             {
                 return ErrorWftDataAction.CamNotConnect;
             }
-            DataManager dt = DataManager.Instance;
-            IDataStore<SettingData> ds = dt.SettingDataStore;
+            IDataStore<SettingData> ds = DataManager.Instance.SettingDataStore;
             var data = ds.SelectedData;
             
             if(data == null)
@@ -355,7 +354,7 @@ namespace ENST
                                 delegate(EOSError err)
                                 {
                                     
-                                    if (err.ErrorID != 0)
+                                    if (err.ErrorID != EdsError.EDS_ERR_OK)
                                     {
                                         error = ErrorWftDataAction.CommandFail;
                                     }
@@ -385,13 +384,12 @@ namespace ENST
             }
             camera.getWftData(inIndex, true, delegate(com.canon.eos.EOSError err, byte[] data)
             {
-                if (err.ErrorID != 0)
+                if (err.ErrorID != EdsError.EDS_ERR_OK)
                 {
                     error = ErrorWftDataAction.CommandFail;
                     return;
                 }
-                DataManager dt = DataManager.Instance;
-                IDataStore<SettingData> ds = dt.SettingDataStore;
+                IDataStore<SettingData> ds = DataManager.Instance.SettingDataStore;
                 SettingData setData = new SettingData();
                 setData.Init();
                 setData.Binary = data;
@@ -414,7 +412,7 @@ namespace ENST
             // seen.
             camera.changeWftSettingNumber(inIndex, true, delegate(com.canon.eos.EOSError err)
             {
-                if (err.ErrorID != 0)
+                if (err.ErrorID != EdsError.EDS_ERR_OK)
                 {
                     error = ErrorWftDataAction.CommandFail;
                 }
@@ -435,7 +433,7 @@ namespace ENST
             // return is seen.
             camera.deleteWftSettingNumber(inType, inIndex, true, delegate(com.canon.eos.EOSError err)
             {
-                if (err.ErrorID != 0)
+                if (err.ErrorID != EdsError.EDS_ERR_OK)
                 {
                     error = ErrorWftDataAction.CommandFail;
                 }

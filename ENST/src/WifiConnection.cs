@@ -58,9 +58,9 @@ namespace ENST
             try
             {
                 bool IsMacOSV14_4 = false;
-                var d = NSProcessInfo.ProcessInfo.OperatingSystemVersion;
+                var osVersion = NSProcessInfo.ProcessInfo.OperatingSystemVersion;
                 // Example: 14.3 gives false, while 14.4 and 15.0 give true.
-                if (d.Major > 14 || (d.Major == 14 && d.Minor >= 4))
+                if (osVersion.Major > 14 || (osVersion.Major == 14 && osVersion.Minor >= 4))
                 {
                     IsMacOSV14_4 = true;
                 }
@@ -111,17 +111,17 @@ namespace ENST
                 proc.WaitForExit();
 
                 //Run system process and get output
-                string line = proc.StandardOutput.ReadToEnd();
+                string output = proc.StandardOutput.ReadToEnd();
                 proc.Close();
 
                 var ssids = new List<string>();
                 if (IsMacOSV14_4)
                 {
-                    ssids = this.NewParseSSIDText(line);
+                    ssids = this.NewParseSSIDText(output);
                 }
                 else
                 {
-                    ssids = this.ParseSSIDText(line);
+                    ssids = this.ParseSSIDText(output);
                 }
                 return ssids;
             }
@@ -428,41 +428,41 @@ namespace ENST
             string val = "";
             int pos = 0;
             int eol = 0;
-            bool flag1 = true;
-            bool flag2 = true;
+            bool hasMoreLines = true;
+            bool hasLeadingSpace = true;
 
-            while (flag1)
+            while (hasMoreLines)
             {
                 eol = text.IndexOf("\n");
-                val = (string)text.Substring(0, eol).Clone();
+                val = text.Substring(0, eol);
 
-                while (flag2)
+                while (hasLeadingSpace)
                 {
                     pos = val.IndexOf(" ");
 
                     if (pos == 0)
                     {
-                        val = (string)val.Remove(pos, 1).Insert(pos, "");
+                        val = val.Remove(pos, 1).Insert(pos, "");
                     }
                     else
                     {
-                        flag2 = false;
+                        hasLeadingSpace = false;
                     }
                 }
-                flag2 = true;
+                hasLeadingSpace = true;
                 pos = val.IndexOf("  ");
-                val = (string)val.Substring(0, pos).Clone();
+                val = val.Substring(0, pos);
                 ssids.Add(val);
 
                 // Continues two characters past the newline and stops when at most one character
                 // follows it.
                 if ((text.Length - eol) > 1)
                 {
-                    text = (string)text.Substring((eol + 2), (text.Length - eol - 2)).Clone();
+                    text = text.Substring((eol + 2), (text.Length - eol - 2));
                 }
                 else
                 {
-                    flag1 = false;
+                    hasMoreLines = false;
                 }
             }
 

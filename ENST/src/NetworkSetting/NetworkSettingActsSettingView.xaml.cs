@@ -340,7 +340,7 @@ namespace ENST.NetworkSetting
                 PageManager.Instance.CurrentPage = PageManager.PAGE_TYPE.PAGE_NETWORK;
                 // Reload first, because the button states below depend on what the edit page saved
                 // or deleted.
-                vm.ReroadItemList();
+                vm.ReloadItemList();
 
                 // Edit and delete are enabled only when data exists and the selected data is FTP
                 // data, the same rule OnSelctPrimary applies to a single selection.

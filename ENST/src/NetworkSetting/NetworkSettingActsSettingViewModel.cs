@@ -92,7 +92,7 @@ namespace ENST.NetworkSetting
             return inItems.FirstOrDefault(box => box.Id == inBox.Id) ?? inItems.FirstOrDefault(box => ActsBox.IsMatchBox(box, inBox));
         }
 
-        public void ReroadItemList()
+        public void ReloadItemList()
         {
             LoadItems(primarySelectedItem, secondarySelectedItem);
         }

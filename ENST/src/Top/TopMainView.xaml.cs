@@ -35,7 +35,7 @@ public partial class TopMainView : ContentView
     /// </summary>
     public void UpdateView()
     {
-        vm.ReroadItemList();
+        vm.ReloadItemList();
         UpdateButtons();
     }
 

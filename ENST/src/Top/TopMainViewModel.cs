@@ -52,7 +52,7 @@ namespace ENST.Top
             get 
             {
                 // Items is the store's own DataList, so suffixes written here and the Clear in
-                // ReroadItemList act on the store itself.
+                // ReloadItemList act on the store itself.
                 ObservableCollection<SettingData> items = DataManager.Instance.SettingDataStore.DataList;
 
                 if(items.Count >= 2)
@@ -67,22 +67,22 @@ namespace ENST.Top
                             // SubName becomes "~(1)~", and "X~(1)~" becomes "X~(2)~".
                             if (items[i].Name_ForDisp.Equals(items[j].Name_ForDisp))
                             {
-                                string tmpStr = "";
+                                string subName = "";
                                 if (items[j].NifData != null && items[j].NifData.Data != null && items[j].NifData.Data.Nset != null){
-                                    tmpStr = items[j].NifData.Data.Nset.SnmeSubName;
+                                    subName = items[j].NifData.Data.Nset.SnmeSubName;
                                   }
-                                int start = tmpStr.IndexOf('~');  // 通信設定名の後に付いた連番抽出用
-                                int end = tmpStr.LastIndexOf('~');
+                                int start = subName.IndexOf('~');  // 通信設定名の後に付いた連番抽出用
+                                int end = subName.LastIndexOf('~');
 
                                 if (start != -1 && end != -1)
                                 {
                                     // 既設定番号から「～」内の数字を抽出
                                     int inStart = start + 2;
                                     int inEnd = end - 2;
-                                    int num = int.Parse(tmpStr.Substring(inStart, inEnd - inStart + 1));
+                                    int num = int.Parse(subName.Substring(inStart, inEnd - inStart + 1));
 
                                     // 通信設定名と前回登録された番号を取得
-                                    String nameStr = tmpStr.Substring(0, start);
+                                    String nameStr = subName.Substring(0, start);
 
                                     // 新規Switch名 = 通信設定名 + "~(" + ( 抽出値 + 1 ) + ")~"
                                     String newStr = nameStr + "~(" + (num + 1).ToString() + ")~";
@@ -91,7 +91,7 @@ namespace ENST.Top
                                 }
                                 else if (items[j].NifData?.Data?.Nset != null)
                                 {
-                                    items[j].NifData.Data.Nset.SnmeSubName = tmpStr + "~(" + seqNo.ToString() + ")~";
+                                    items[j].NifData.Data.Nset.SnmeSubName = subName + "~(" + seqNo.ToString() + ")~";
                                     seqNo++;
                                 }
                                 
@@ -160,7 +160,7 @@ namespace ENST.Top
         /// <summary>
         /// 通信設定一覧を再読み込みする。
         /// </summary>
-        public void ReroadItemList()
+        public void ReloadItemList()
         {
             ObservableCollection<SettingData> itemList = new ObservableCollection<SettingData>();
             int selectIndex = 0;
@@ -203,9 +203,9 @@ namespace ENST.Top
             SettingData newData = new SettingData();
             // "HH" is 24-hour time, so 14:05:09 gives "SET_14:05:09". Two settings created within
             // the same second get the same name.
-            String tmps = System.DateTime.Now.ToString("HH:mm:ss");
+            String timeString = System.DateTime.Now.ToString("HH:mm:ss");
 
-            newData.Name = "SET_" + tmps;
+            newData.Name = "SET_" + timeString;
             settingDataDataStore.SelectNewData(newData);
 
             NotifyPropertyChanged("SelectedItem");     //  この画面の更新
