@@ -69,8 +69,7 @@ public partial class ActionSheetPopup : Popup
 		this.buttonsArea.Children.Clear();
 		foreach (var button in buttons)
 		{
-			StackLayout v = CreateSelectItemArea(button);
-			this.buttonsArea.Children.Add(v);
+			this.buttonsArea.Children.Add(CreateSelectItemArea(button));
 		}
 
 		_buttons = buttons;

@@ -11,10 +11,10 @@ namespace ENST
 
         public string GetAppVersionString()
         {
-            NSObject obj = NSBundle.MainBundle.InfoDictionary["CFBundleVersion"];
+            NSObject bundleVersion = NSBundle.MainBundle.InfoDictionary["CFBundleVersion"];
 
             // Example: bundle version 1.0 and build 5 give "Ver.1.0 (Build:5)".
-            return String.Format("Ver.{0} (Build:{1})", obj, Build.BuildNumber);
+            return String.Format("Ver.{0} (Build:{1})", bundleVersion, Build.BuildNumber);
         }
 
     }

@@ -112,10 +112,10 @@ namespace ENST
             // If SetupParamList fails, the method returns null before any size is set and the
             // sheet is never shown.
             double listHeight = actionSheetPopup.GetHeight();
-            double pageHeight = Application.Current.MainPage.Height - 30;
+            double maxHeight = Application.Current.MainPage.Height - 30;
             // The sheet is never taller than the page minus 30. For a page height of 500 and a
             // list height of 700, the height is 470.
-            double height = Math.Min(listHeight, pageHeight);
+            double height = Math.Min(listHeight, maxHeight);
             actionSheetPopup.Size = new Microsoft.Maui.Graphics.Size(320, height);
 
             // This returns the chosen caption, or null if the popup closes without one.
@@ -159,16 +159,16 @@ namespace ENST
         /// The entry strings can be check by the returned value when you enter it in the application.
         /// </summary>
         /// <param name="title">Title</param>
-        /// <param name="destruction">Text message</param>
+        /// <param name="message">Text message</param>
         /// <returns></returns>
-        public static async Task<string?> DisplayPromptDialog(string title, string destruction)
+        public static async Task<string?> DisplayPromptDialog(string title, string message)
         {
             // Nonfunctional control screen.
             Application.Current.MainPage.IsEnabled = false;
 
             string? ret = await Application.Current.MainPage.DisplayPromptAsync(
                 title,
-                destruction);
+                message);
 
             // Controlled screen function recovery
             Application.Current.MainPage.IsEnabled = true;

@@ -264,14 +264,14 @@ namespace ENST
         {
             get
             {
-                return FtpsModeString(Value);
+                return FtpsTrustString(Value);
             }
 
         }
 
         public NIFParseWrap.NETWORK_FTPS_TRUST_N Value { get; set; }
 
-        public static string FtpsModeString(NIFParseWrap.NETWORK_FTPS_TRUST_N inValue)
+        public static string FtpsTrustString(NIFParseWrap.NETWORK_FTPS_TRUST_N inValue)
         {
             string ret = null;
             switch (inValue)
@@ -305,14 +305,14 @@ namespace ENST
         {
             get
             {
-                return FtpsModeString(Value);
+                return FtpsCipherString(Value);
             }
 
         }
 
         public NIFParseWrap.NETWORK_FTPS_DATA_N Value { get; set; }
 
-        public static string FtpsModeString(NIFParseWrap.NETWORK_FTPS_DATA_N inValue)
+        public static string FtpsCipherString(NIFParseWrap.NETWORK_FTPS_DATA_N inValue)
         {
             string ret = null;
             switch (inValue)

@@ -367,9 +367,9 @@ namespace ENST
                 return false;
             }
 
-            SettingData[] array = new SettingData[dataList.Count];
-            DataManager.Instance.SettingDataStore.dataList.CopyTo(array, 0);
-            foreach (SettingData data in array)
+            SettingData[] entries = new SettingData[dataList.Count];
+            DataManager.Instance.SettingDataStore.dataList.CopyTo(entries, 0);
+            foreach (SettingData data in entries)
             {
                 if (data != null)
                 {
@@ -397,9 +397,9 @@ namespace ENST
                 return false;
             }
 
-            ActsBox[] array = new ActsBox[dataList.Count];
-            DataManager.Instance.ActsBoxDataStore.dataList.CopyTo(array, 0);
-            foreach (ActsBox data in array)
+            ActsBox[] entries = new ActsBox[dataList.Count];
+            DataManager.Instance.ActsBoxDataStore.dataList.CopyTo(entries, 0);
+            foreach (ActsBox data in entries)
             {
                 if (data != null)
                 {
@@ -427,9 +427,9 @@ namespace ENST
                 return false;
             }
 
-            NwstBox[] array = new NwstBox[dataList.Count];
-            DataManager.Instance.NwstBoxDataStore.dataList.CopyTo(array, 0);
-            foreach (NwstBox data in array)
+            NwstBox[] entries = new NwstBox[dataList.Count];
+            DataManager.Instance.NwstBoxDataStore.dataList.CopyTo(entries, 0);
+            foreach (NwstBox data in entries)
             {
                 if (data != null)
                 {

@@ -72,15 +72,7 @@ namespace ENST
                     }
                 }
 
-                Byte[]? ipByte = null;
-                ipByte = new Byte[] { (Byte)int.Parse(ipList[0]), (Byte)int.Parse(ipList[1]), (Byte)int.Parse(ipList[2]), (Byte)int.Parse(ipList[3]) };
-
-                if(ipByte != null)
-                {
-                    return ipByte;
-                }
-                else
-                    return null;
+                return new Byte[] { (Byte)int.Parse(ipList[0]), (Byte)int.Parse(ipList[1]), (Byte)int.Parse(ipList[2]), (Byte)int.Parse(ipList[3]) };
             }
             catch (System.Exception e)
             {
@@ -123,11 +115,11 @@ namespace ENST
                 // parts, so it is rejected by the next check.
                 if (IPAddress.TryParse(inStr, out ipAddress))
                 {
-                    string[] ipss = ipAddress.ToString().Split('.');
-                    if(ipss.Length == 4)
+                    string[] octets = ipAddress.ToString().Split('.');
+                    if(octets.Length == 4)
                     {
-                        int bufint = int.Parse(ipss[0]);
-                        if (bufint >= 1 && bufint <= 223)
+                        int firstOctet = int.Parse(octets[0]);
+                        if (firstOctet >= 1 && firstOctet <= 223)
                         {
                             // 適切な形式で入力された！
                             return ipAddress.ToString();

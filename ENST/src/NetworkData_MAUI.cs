@@ -316,7 +316,7 @@ namespace ENST
                 }
                 else
                 {
-                    str = Value.ToString() + " ch";
+                    str = Value + " ch";
                 }
                 return str;
             }
