@@ -20,8 +20,8 @@ namespace ENST.NetworkSetting
             InitializeComponent();
             this.BindingContext = vm;
 
-            PrimaryPicker.PropertyChanged += new PropertyChangedEventHandler(PrimaryPicker_CheckEnable);
-            SecondaryPicker.PropertyChanged += new PropertyChangedEventHandler(SecondaryPicker_CheckEnable);
+            PrimaryPicker.PropertyChanged += PrimaryPicker_CheckEnable;
+            SecondaryPicker.PropertyChanged += SecondaryPicker_CheckEnable;
 
             // 初期表示の選択(=アクトの設定)
             InitSelect();
@@ -44,7 +44,7 @@ namespace ENST.NetworkSetting
             {
                 // An existing secondary selection opens the form at start-up, so it is not hidden
                 // behind the open button.
-                ShowSecondryView();
+                ShowSecondaryView();
             }
         }
 
@@ -159,20 +159,20 @@ namespace ENST.NetworkSetting
             // is removed.
             if (vm.RememberPrimaryIndex())
             {
-                var selecedItem = vm.PrimarySelectedItem;
+                var selectedItem = vm.PrimarySelectedItem;
                 // Guards against the picker being cleared between the index check and this read.
-                if (selecedItem == null)
+                if (selectedItem == null)
                 {
                     return;
                 }
-                string name = selecedItem.Anme_ForDisp;
+                string name = selectedItem.Anme_ForDisp;
                 if (await CommonMessageUtil.DisplayAlertDialog(
                     ENST.Resources.COMMON_Button_DeleteSetting,
                     ENST.Resources.NetworkSettingActs_Msg_DeleteSettingCinfirm + "\n " + name,
                     ENST.Resources.COMMON_Button_Delete,
                     ENST.Resources.COMMON_Button_Cancel))
                 {
-                    vm.DeletePrimaryItem(selecedItem);
+                    vm.DeletePrimaryItem(selectedItem);
                 }
 
                 // Runs even if the user cancels. Once the list is empty, edit, delete and the
@@ -213,19 +213,19 @@ namespace ENST.NetworkSetting
         /// <param name="e"></param>
         private async void OnDeleteSecondary(object sender, EventArgs e)
         {
-            var selecedItem = vm.SecondarySelectedItem;
-            if (selecedItem == null)
+            var selectedItem = vm.SecondarySelectedItem;
+            if (selectedItem == null)
             {
                 return;
             }
-            string name = selecedItem.Anme_ForDisp;
+            string name = selectedItem.Anme_ForDisp;
             if (await CommonMessageUtil.DisplayAlertDialog(
                 ENST.Resources.COMMON_Button_DeleteSetting,
                 ENST.Resources.NetworkSettingNwst_Msg_DeleteSettingCinfirm + "\n " + name,
                 ENST.Resources.COMMON_Button_Delete,
                 ENST.Resources.COMMON_Button_Cancel))
             {
-                vm.DeleteSecondaryItem(selecedItem);
+                vm.DeleteSecondaryItem(selectedItem);
                 // Nothing stays selected after the delete, so the secondary buttons are turned
                 // off.
                 SetSecondaryButtonEnable(false);
@@ -308,13 +308,13 @@ namespace ENST.NetworkSetting
         /// <param name="e"></param>
         private void OnValidateSecondary(object sender, EventArgs e)
         {
-            ShowSecondryView();
+            ShowSecondaryView();
         }
 
         /// <summary>
         /// 二次アクトを表示する
         /// </summary>
-        private void ShowSecondryView()
+        private void ShowSecondaryView()
         {
             // Hide the open button first, so the button and the open form never show together.
             SetSecondaryValidateButton(false);

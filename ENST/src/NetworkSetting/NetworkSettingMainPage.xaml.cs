@@ -16,10 +16,8 @@ public partial class NetworkSettingMainPage : ContentPage
 
     protected override void OnAppearing()
     {
-        PageManager manager = PageManager.Instance;
-
         // Restore the captured opener on every return, since pages pushed above this one overwrite
         // ParentPage.
-        manager.ParentPage = parent;
+        PageManager.Instance.ParentPage = parent;
     }
 }

@@ -56,10 +56,9 @@ namespace ENST.NetworkSetting
             DataManager.Instance.SavedNset = new NsetBox(EditingItem);
 
             // 所属部分を更新
-            NsetBox data = DataManager.Instance.SavedNset;
             // The selected stored settings get their own new NsetBox built from the saved set, and
             // are then saved.
-            DataManager.Instance.SettingDataStore.SelectedData.NifData.Data.Nset = new NsetBox(data);
+            DataManager.Instance.SettingDataStore.SelectedData.NifData.Data.Nset = new NsetBox(DataManager.Instance.SavedNset);
             DataManager.Instance.SettingDataStore.Save(DataManager.Instance.SettingDataStore.SelectedData);
         }
         /// <summary>

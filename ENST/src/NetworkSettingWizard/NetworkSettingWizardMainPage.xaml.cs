@@ -3,7 +3,7 @@ namespace ENST.NetworkSettingWizard;
 public partial class NetworkSettingWizardMainPage : ContentPage
 {
 
-  private PageManager.PAGE_TYPE parent = 0;
+  private PageManager.PAGE_TYPE parent = PageManager.PAGE_TYPE.PAGE_NONE;
 	public NetworkSettingWizardMainPage()
 	{       
     PageManager.Instance.CurrentPage = PageManager.PAGE_TYPE.PAGE_WIZARD;

@@ -34,8 +34,7 @@ public partial class SettingDataSelectMainView : ContentView
     /// </summary>
     private void UpdateView()
     {
-        var datas = vm.CreateDataList();
-        DATA_LIST.ItemsSource = datas;
+        DATA_LIST.ItemsSource = vm.CreateDataList();
 
         // The heading follows the setting kind; an unknown page leaves it blank and logs.
         switch (PageManager.Instance.CurrentPage)
